@@ -169,6 +169,7 @@ namespace MeetingBar.Universals
                                                         languageId = 0;
                                                     }
                                                     string errorMsg = WebResponseCodeInfo.CodeInfos[errorCode][languageId];
+                                                    InfoBox.Show(errorMsg, "提示", MessageBoxButton.OK);
                                                 }
                                                 else
                                                 {
@@ -426,8 +427,7 @@ namespace MeetingBar.Universals
                                     {
                                         try
                                         {
-                                            // Same handling as in the GET path, except that the
-                                            // message found in the code table is shown here.
+                                            // Same handling as in the GET path.
                                             var errorCode = tokenData["head"]["code"].ToObject<string>().ToLower();
 
                                             if (errorCode == "200004")

@@ -1,5 +1,4 @@
 using MeetingBar;
-using MeetingBar.Common;
 using MeetingBar.Models.LoginModels;
 using MeetingBar.Models.MeetingModels;
 using System;

@@ -1,5 +1,4 @@
 using Gma.QrCodeNet.Encoding;
-using Gma.QrCodeNet.Encoding.Windows.Render;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
