@@ -275,11 +275,11 @@ namespace MeetingBar.Views.Windows
                 // as row 0.
                 double newwidth = offset * seats[0].Count + (colCount * offset);
 
-                canvasSeat.Height = newwidth;
-                canvasSeat.Width = newheight;
+                canvasSeat.Height = newheight;
+                canvasSeat.Width = newwidth;
 
-                this.Width = newheight;
-                this.Height = newwidth;
+                this.Width = newwidth;
+                this.Height = newheight;
 
                 // Forces a layout pass so the new sizes apply before the window is shown.
                 this.UpdateLayout();

@@ -1,5 +1,4 @@
 using MeetingBar.Models.MeetingModels;
-using MeetingBar.Models.MessageModel;
 using MeetingBar.Universals;
 using MeetingBar.ViewModels.MeetingViewModels;
 using MeetingBar.Views.Windows;

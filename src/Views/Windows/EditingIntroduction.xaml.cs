@@ -13,9 +13,7 @@ namespace MeetingBar.Views.Windows
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using MeetingBar.Models.MeetingModels;
-    using MeetingBar.Services;
     using MeetingBar.Universals;
-    using MeetingBar.ViewModels.BulletScreenViewModels;
     using MeetingBar.ViewModels.MeetingViewModels;
 
     /// <summary>
