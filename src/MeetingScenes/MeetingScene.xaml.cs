@@ -10,9 +10,6 @@ using System.Runtime.InteropServices;
 using MeetingBar.Models;
 using Meeting3D;
 using System.Windows.Threading;
-using MeetingBar.Models.DTO;
-using MeetingBar.Models.Meeting;
-using MeetingBar.Models.Settings;
 using MeetingBar.Universals;
 using MeetingBar.Views;
 
@@ -303,7 +300,7 @@ namespace MeetingBar.MeetingScenes
             }
             else if (e.HeightChanged)
             {
-                if (Height > screenHeight || Height * m_InnerAspectRatio <= (screenWidth))
+                if (Height > screenHeight || Height * m_InnerAspectRatio > (screenWidth))
                 {
                     e.Handled = true;
                     return;

@@ -6,10 +6,7 @@ namespace MeetingBar.Views.Windows
     using System.Windows.Controls.Primitives;
     using System.Windows.Input;
     using MeetingBar.Models.MeetingModels;
-    using MeetingBar.Services;
-    using MeetingBar.Themes;
     using MeetingBar.Universals;
-    using MeetingBar.ViewModels.BulletScreenViewModels;
     using MeetingBar.ViewModels.MeetingViewModels;
     using Microsoft.Win32;
     using Newtonsoft.Json;
