@@ -18,7 +18,11 @@ namespace MeetingBar.MeetingScenes
         {
             InitializeComponent();
             saveImage = imgSave;
-            img.Source = new BitmapImage(new Uri(imgSource, UriKind.RelativeOrAbsolute));
+            BitmapImage bitmap = new BitmapImage(new Uri(imgSource, UriKind.RelativeOrAbsolute));
+            img.Source = bitmap;
+            // SaveToImage renders the element at its Width x Height, so the image keeps its own size.
+            img.Width = bitmap.PixelWidth;
+            img.Height = bitmap.PixelHeight;
         }
 
         private void BtnConfirm_Click(object sender, RoutedEventArgs e)
