@@ -11,6 +11,11 @@ namespace MeetingBar.Universals.DBQuery
     {
         protected SqliteConnection connection;
 
+        static LocalDatabase()
+        {
+            SQLitePCL.raw.SetProvider(new SQLitePCL.SQLite3Provider_e_sqlite3());
+        }
+
         protected LocalDatabase(string createTable)
         {
             connection = new SqliteConnection("Data Source=" + Path.Combine(Utility.LocalDataDir, "MeetingBar.db"));
