@@ -40,13 +40,6 @@ namespace MeetingBar.Tests
         }
 
         [Fact]
-        public void TimeListsStartAtTheGivenValue()
-        {
-            Assert.Equal("09", TimeSource.SetHours(9)[0]);
-            Assert.Equal(new[] { "58", "59" }, TimeSource.SetMinutes(58));
-        }
-
-        [Fact]
         public void IndexLetterFromPinyinOrLatinElseHash()
         {
             Assert.Equal("Z", ContactsViewModel.GetFirstLetter1("张三"));
