@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using MeetingBar.Models.FileModels;
-using MeetingBar.Universals;
 using MeetingBar.ViewModels.FileViewModels;
 using Xunit;
 
@@ -20,6 +19,10 @@ namespace MeetingBar.Tests
             File.WriteAllText(Path.Combine(dir, "sub", "inner.txt"), "x");
         }
 
+        // GlobalData is internal to the application.
+        static void SetFilesDir(string d) =>
+            typeof(FileViewModel).Assembly.GetType("MeetingBar.Universals.GlobalData").GetProperty("MeetingFilesDir").SetValue(null, d);
+
         public void Dispose()
         {
             Directory.Delete(dir, true);
@@ -28,14 +31,14 @@ namespace MeetingBar.Tests
         [Fact]
         public void LocalListingShowsTheDownloadedFilesOnly()
         {
-            GlobalData.MeetingFilesDir = dir;
+            SetFilesDir(dir);
             FileViewModel.Instance.GetLocalMeetingFiles();
             var files = FileViewModel.Instance.MeetingFiles.OrderBy(f => f.FileName).ToList();
             Assert.Equal(new[] { "notes.docx", "Report.PDF" }, files.Select(f => f.FileName));
             Assert.Equal(new[] { "2", "5" }, files.Select(f => f.FileSize));
             Assert.Equal("notes.docx", files[0].FileID);
 
-            GlobalData.MeetingFilesDir = Path.Combine(dir, "missing");
+            SetFilesDir(Path.Combine(dir, "missing"));
             FileViewModel.Instance.GetLocalMeetingFiles();
             Assert.Empty(FileViewModel.Instance.MeetingFiles);
         }
@@ -43,7 +46,7 @@ namespace MeetingBar.Tests
         [Fact]
         public void SearchMatchesPartOfTheNameIgnoringCase()
         {
-            GlobalData.MeetingFilesDir = dir;
+            SetFilesDir(dir);
             var fvm = FileViewModel.Instance;
             fvm.GetLocalMeetingFiles();
             Assert.Equal(new[] { "Report.PDF" }, fvm.SearchFiles("pdf").Cast<MeetingFile>().Select(f => f.FileName));
