@@ -55,6 +55,11 @@ namespace MeetingBar.Universals.DBQuery
             Execute("UPDATE ContactInfo SET NickName = @p2, GroupTag = @p3 WHERE Owner = @p0 AND ID = @p1", Owner, id, nickName, groupTag);
         }
 
+        public void DeleteContactInfo(string id)
+        {
+            Execute("DELETE FROM ContactInfo WHERE Owner = @p0 AND ID = @p1", Owner, id);
+        }
+
         /// <summary>
         /// Stores the contact, replacing a stored one with the same ID.
         /// </summary>

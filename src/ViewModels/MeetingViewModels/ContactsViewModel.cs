@@ -31,7 +31,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
         /// </summary>
         public List<string> GroupTags = new List<string>();
 
-        private ObservableCollection<ContactDetail> contactDetails;
+        private ObservableCollection<ContactDetail> contactDetails = new ObservableCollection<ContactDetail>();
 
         private ObservableCollection<ContactDetail> selectContacts;
 
@@ -41,7 +41,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
         /// </summary>
         private List<ContactInfo> contactInfos;
 
-        private ObservableCollection<GroupInfo> groupInfos;
+        private ObservableCollection<GroupInfo> groupInfos = new ObservableCollection<GroupInfo>();
 
         private ObservableCollection<GroupInfo> groupDetails;
 
