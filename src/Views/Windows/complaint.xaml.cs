@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Forms;
-using AForge.Video;
-using AForge.Video.DirectShow;
 using MeetingBar.Universals;
 using MeetingBar.ViewModels.MeetingViewModels;
 using MeetingBar.ViewModels.AccountViewModels;
