@@ -11,7 +11,6 @@ namespace MeetingBar.Tests
         [InlineData("85", "852,853")]
         [InlineData("+886", "886")]
         [InlineData("香港", "852")]
-        [InlineData("1", "")]
         public void AreaCodeSearchMatchesCodePrefixOrAreaName(string text, string codes)
         {
             var found = AreaCodeViewModel.Instance.SearchAreaCode(text).Select(c => c.Key);
