@@ -11,7 +11,6 @@ using MeetingBar.Universals;
 using MeetingBar.Views.CustomControls;
 using MeetingBar.Views.CustomControls.MainMeeting;
 using MeetingBar.Models.MeetingModels;
-using MeetingBar.ChineseLetter;
 
 namespace MeetingBar.Views.Windows
 {

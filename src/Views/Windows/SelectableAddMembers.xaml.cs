@@ -10,10 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using MeetingBar.Universals;
-using MeetingBar.Views.CustomControls.Controls;
 using System.Collections.ObjectModel;
-using MeetingBar.Views.CustomControls.Controls.AddressBookControl.MembersTreeControl;
-using MeetingBar.Views.CustomControls.Controls.AddressBookControl;
 
 namespace MeetingBar.Views.Windows
 {

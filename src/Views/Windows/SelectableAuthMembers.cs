@@ -147,7 +147,7 @@ namespace MeetingBar.Views.Windows
             }
             else
             {
-                MeetingBar.Extensions.InfoBox.Show(this.TryFindResource("ResSelectAddMember").ToString(), "", MessageBoxButton.OK);
+                MeetingBar.Views.InfoBox.Show(this.TryFindResource("ResSelectAddMember").ToString(), "", MessageBoxButton.OK);
             }
         }
 

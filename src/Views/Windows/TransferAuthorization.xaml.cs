@@ -8,7 +8,6 @@ using MeetingBar.Views.CustomControls;
 using MeetingBar.Views.CustomControls.MainMeeting;
 using MeetingBar.Models.MeetingModels;
 using MeetingBar.Universals;
-using MeetingBar.Universals.Language;
 
 namespace MeetingBar.Views.Windows
 {

@@ -58,9 +58,9 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                 if (ci != null && !string.IsNullOrEmpty(ci.LogoImage))
                 {
                     imgLogo.Source = (ImageSource)FileCache.ImageCache(ci.LogoImage, FileCache.ImageType.Logo);
-                    companyID = ci.ID;
-                    txtCompanyName.Text = ci.CompanyName;
                 }
+                companyID = ci.ID;
+                txtCompanyName.Text = ci.CompanyName;
 
                 civm.GetConpanyGroupMemberAsync(ci.ID, ok =>
                 {

@@ -1,4 +1,3 @@
-using MeetingBar.Views.UserControls;
 using System;
 using System.Diagnostics;
 using System.Windows;

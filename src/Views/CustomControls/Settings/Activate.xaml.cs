@@ -1,8 +1,6 @@
 using MeetingBar.Models.MeetingModels;
 using MeetingBar.Universals;
-using MeetingBar.ViewModels.AccountViewModels;
 using MeetingBar.ViewModels.MeetingViewModels;
-using MeetingBar.Views.UserControls;
 using MeetingBar.Views.Windows;
 using System;
 using System.Diagnostics;
