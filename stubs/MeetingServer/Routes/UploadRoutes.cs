@@ -64,6 +64,12 @@ namespace MeetingServer.Routes
                 lock (Store.Lock)
                 {
                     Files[f.Id] = f;
+                    // An avatar upload (UpdateAvatar) is the user's new avatar.
+                    if (f.Mode == "headImg")
+                    {
+                        Store.Me(ctx).HeadImg = f.Url;
+                        Store.ProfileChanged(Store.Me(ctx));
+                    }
                 }
                 return Api.Ok(Detail(f));
             }).RequireToken().DisableAntiforgery();

@@ -1,6 +1,5 @@
 using MeetingBar.Universals;
 using MeetingBar.ViewModels.AccountViewModels;
-using MeetingBar.Views.UserControls;
 using MeetingBar.Views.Windows;
 using Newtonsoft.Json;
 using System;

@@ -4,7 +4,6 @@ using MeetingBar.ViewModels.MeetingViewModels;
 using MeetingBar.Views.CustomControls.MainMeeting;
 using MeetingBar.Views.CustomControls.Settings;
 using MeetingBar.Views.Windows;
-using Models;
 using System.Windows;
 using System.Windows.Controls;
 
