@@ -1,5 +1,6 @@
 // Meetings of the meeting service stand-in: create, list, detail, invitation, join, delete
-// (cancel or end), and the web socket that tells clients to refresh their meeting list.
+// (cancel or end), and the web socket that tells clients to refresh their meeting list. Meetings are held
+// in the user's free room: at most PickerRoutes.FreeRoomScale (5) attendees, the creator included.
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Net.WebSockets;
@@ -10,8 +11,6 @@ namespace MeetingServer.Routes;
 
 public static class MeetingRoutes
 {
-    /// <summary>Each user's free room holds 5 attendees, the creator included.</summary>
-    public const int FreeRoomLimit = 5;
     const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
 
     sealed class Meeting
@@ -71,7 +70,7 @@ public static class MeetingRoutes
             var ids = new List<string> { user.Id };
             ids.AddRange((body.memberIds ?? new()).Where(i => !string.IsNullOrEmpty(i) && !ids.Contains(i)).Distinct());
             if (ids.Any(i => FindUser(i) == null)) return Api.Fail("130000");
-            if (ids.Count > FreeRoomLimit) return Api.Fail("350006", "Sorry, free room for 5 attendees only");
+            if (ids.Count > PickerRoutes.FreeRoomScale) return Api.Fail("350006", "Sorry, free room for 5 attendees only");
             var m = new Meeting
             {
                 Name = body.meetingName.Trim(), Start = start, End = end,
@@ -94,7 +93,7 @@ public static class MeetingRoutes
                 if (m.MemberIds.Contains(user.Id)) return Api.Ok(View(m));
                 if (DateTime.Now >= m.End) return Api.Fail("330002", "Meeting was over");
                 if (m.IsOpen == "0") return Api.Fail("320004", "Insiders only");
-                if (m.MemberIds.Count >= FreeRoomLimit) return Api.Fail("320003", "The maximum number of attendees has reached the upper limit");
+                if (m.MemberIds.Count >= PickerRoutes.FreeRoomScale) return Api.Fail("320003", "The maximum number of attendees has reached the upper limit");
                 m.MemberIds.Add(user.Id);
                 concerned = m.MemberIds.ToList();
             }
