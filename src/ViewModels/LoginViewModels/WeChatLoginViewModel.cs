@@ -17,7 +17,8 @@ namespace MeetingBar.ViewModels.LoginViewModels
             GetQrCodeAsync(url =>
             {
                 wb.Address = url;
-                codeImage?.Invoke(url);
+                // The image is cached under its file name, which cannot hold the query string.
+                codeImage?.Invoke(url.Split('?')[0]);
 
                 var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
                 wb.Unloaded += (s, e) => timer.Stop();
