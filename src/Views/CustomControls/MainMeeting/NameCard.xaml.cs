@@ -62,9 +62,15 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             }
         }
 
+        /// <summary>
+        /// Leaving the editor drops the edit: a click on another contact moves the focus before the
+        /// card shows that contact, so only Enter and Rename commit.
+        /// </summary>
         private void TxtEditName_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            ChangeName();
+            isEdit = false;
+            borderEditName.Visibility = Visibility.Collapsed;
+            txtName.Visibility = Visibility.Visible;
         }
 
         private void TxtEditName_PreviewKeyUp(object sender, KeyEventArgs e)
