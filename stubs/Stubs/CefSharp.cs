@@ -33,7 +33,6 @@ namespace CefSharp
 
     public interface IWebBrowser
     {
-        string Address { get; set; }
     }
 
     public interface IBrowser
@@ -60,13 +59,11 @@ namespace CefSharp
 
     public enum CefMenuCommand
     {
-        NotFound = -1
     }
 
     [Flags]
     public enum CefEventFlags
     {
-        None = 0
     }
 
     public interface IContextMenuHandler

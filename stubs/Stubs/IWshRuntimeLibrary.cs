@@ -8,7 +8,6 @@ namespace IWshRuntimeLibrary
 {
     public interface IWshShortcut
     {
-        string FullName { get; }
         string TargetPath { get; set; }
         string WorkingDirectory { get; set; }
         int WindowStyle { get; set; }
