@@ -10,12 +10,15 @@ namespace MeetingBar.Universals
     /// The web socket to the meeting service. The first read of Instance connects it; the service
     /// sends "refreshMeetings" whenever one of the user's meetings changes, and RefreshMeetings is
     /// then raised on the socket's thread. A dropped connection is opened again after 5 seconds,
-    /// with the token of the user signed in at that time.
+    /// with the token of the user signed in at that time; a read of Instance after another sign-in
+    /// drops it.
     /// </summary>
     public class SocketIO
     {
         private static readonly object _lock = new object();
         private static SocketIO instance = null;
+        private static ClientWebSocket current = null;
+        private static string currentToken = null;
 
         public static event EventHandler RefreshMeetings;
 
@@ -33,6 +36,11 @@ namespace MeetingBar.Universals
                             Task.Run(instance.RunAsync);
                         }
                     }
+                }
+                else if (currentToken != GlobalData.Account?.token)
+                {
+                    // Another sign-in: the open socket is dropped and reopened with the new token.
+                    try { current?.Abort(); } catch { }
                 }
                 return instance;
             }
@@ -61,6 +69,8 @@ namespace MeetingBar.Universals
                 {
                     using (ClientWebSocket socket = new ClientWebSocket())
                     {
+                        current = socket;
+                        currentToken = GlobalData.Account?.token;
                         await socket.ConnectAsync(SocketUri(), CancellationToken.None);
                         byte[] buffer = new byte[4096];
                         StringBuilder message = new StringBuilder();

@@ -17,9 +17,9 @@ namespace MeetingBar.ViewModels.MeetingViewModels
         private static readonly object _lock = new object();
         private static AllMeetingViewModel instance = null;
         /// <summary>
-        /// Set once the list has been fetched; a later non-refresh fetch reuses it.
+        /// The token the list was fetched with; a later non-refresh fetch with the same token reuses it.
         /// </summary>
-        private bool isLoaded = false;
+        private string loadedToken = null;
 
         public static AllMeetingViewModel Instance
         {
@@ -54,12 +54,12 @@ namespace MeetingBar.ViewModels.MeetingViewModels
         public ObservableCollection<MeetingDetailInfo> MeetingDetailInfos { get; } = new ObservableCollection<MeetingDetailInfo>();
 
         /// <summary>
-        /// act gets whether the user has meetings. Without isRefresh, a list fetched before is
-        /// reused. A failed fetch keeps the list as it was.
+        /// act gets whether the user has meetings. Without isRefresh, a list fetched before with the
+        /// same token is reused. A failed fetch keeps the list as it was.
         /// </summary>
         public async void GetAllMeetingInfoAsync(Action<bool> act, bool isRefresh)
         {
-            if (isLoaded && !isRefresh)
+            if (loadedToken == GlobalData.Account.token && !isRefresh)
             {
                 act?.Invoke(MeetingDetailInfos.Count > 0);
                 return;
@@ -68,7 +68,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
             List<MeetingDetailInfo> meetings = await DataRequestAdapter.HttpGetDataAsync<List<MeetingDetailInfo>>(listUrl, Heads());
             if (meetings != null)
             {
-                isLoaded = true;
+                loadedToken = GlobalData.Account.token;
                 MeetingDetailInfos.Clear();
                 foreach (var meeting in meetings)
                 {
@@ -137,13 +137,13 @@ namespace MeetingBar.ViewModels.MeetingViewModels
 
         #region 新建会议
         /// <summary>
-        /// Times are "yyyy-MM-dd HH:mm:ss"; isOpen "1" lets anyone with the invitation join.
+        /// Times are "yyyy-MM-dd HH:mm:ss".
         /// </summary>
-        public async void CreateMeetingAsync(string name, string startTime, string endTime, string isOpen, List<string> memberIds, Action<bool> act)
+        public async void CreateMeetingAsync(string name, string startTime, string endTime, List<string> memberIds, Action<bool> act)
         {
             string addUrl = GlobalData.Host + "/api/meeting/add";
             MeetingDetailInfo meeting = await DataRequestAdapter.HttpPostRequestDataAsync<MeetingDetailInfo>(addUrl, Heads(),
-                new { meetingName = name, startTime = startTime, endTime = endTime, isOpen = isOpen, memberIds = memberIds });
+                new { meetingName = name, startTime = startTime, endTime = endTime, memberIds = memberIds });
             act?.Invoke(meeting != null);
         }
         #endregion

@@ -109,7 +109,7 @@ namespace MeetingBar.Views.Windows
             }
             btnConfirm.IsEnabled = false;
             amvm.CreateMeetingAsync(subject, start.ToString("yyyy-MM-dd HH:mm:ss"), end.ToString("yyyy-MM-dd HH:mm:ss"),
-                cbOpen.IsChecked == true ? "1" : "0", attendees.Select(a => a.ID).ToList(), ok =>
+                attendees.Select(a => a.ID).ToList(), ok =>
                 {
                     if (!ok)
                     {

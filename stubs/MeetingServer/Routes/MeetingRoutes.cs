@@ -19,6 +19,7 @@ public static class MeetingRoutes
         public string Name = "";
         public DateTime Start;
         public DateTime End;
+        /// <summary>Every meeting is open: anyone with the invitation may join.</summary>
         public string IsOpen = "1";
         public string CreatorId = "";
         public List<string> MemberIds = new();
@@ -74,7 +75,7 @@ public static class MeetingRoutes
             var m = new Meeting
             {
                 Name = body.meetingName.Trim(), Start = start, End = end,
-                IsOpen = body.isOpen == "0" ? "0" : "1", CreatorId = user.Id, MemberIds = ids,
+                CreatorId = user.Id, MemberIds = ids,
             };
             lock (Gate) Meetings.Add(m);
             Notify(m.MemberIds);
@@ -92,7 +93,6 @@ public static class MeetingRoutes
                 if (m == null) return Api.Fail("310000", "Can't find the meeting");
                 if (m.MemberIds.Contains(user.Id)) return Api.Ok(View(m));
                 if (DateTime.Now >= m.End) return Api.Fail("330002", "Meeting was over");
-                if (m.IsOpen == "0") return Api.Fail("320004", "Insiders only");
                 if (m.MemberIds.Count >= PickerRoutes.FreeRoomScale) return Api.Fail("320003", "The maximum number of attendees has reached the upper limit");
                 m.MemberIds.Add(user.Id);
                 concerned = m.MemberIds.ToList();
@@ -145,7 +145,7 @@ public static class MeetingRoutes
         });
     }
 
-    public sealed record AddBody(string meetingName, string startTime, string endTime, string isOpen, List<string> memberIds);
+    public sealed record AddBody(string meetingName, string startTime, string endTime, List<string> memberIds);
     public sealed record IdBody(string id);
 
     static User FindUser(string id)
