@@ -146,7 +146,7 @@ namespace MeetingBar.Views.Windows
         private void BtnConfirm_Click(object sender, RoutedEventArgs e)
         {
             //上传头像生成名字随机
-            string headImgDir = System.IO.Path.Combine(Utility.ImageCacheDir, "Avatars");
+            string headImgDir = Utility.CreateDir(System.IO.Path.Combine(Utility.ImageCacheDir, "Avatars"));
             string headImg = System.IO.Path.Combine(headImgDir, Guid.NewGuid() + ".png");
             // Rendering the canvas saves exactly the visible 480x480 crop at the current offset. A
             // new Guid name keeps each temporary file unique.

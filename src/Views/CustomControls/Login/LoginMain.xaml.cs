@@ -250,6 +250,8 @@ namespace MeetingBar.Views.CustomControls.Login
             if (e.Key == System.Windows.Input.Key.Enter)
             {
                 UserLogin();
+                // Handled, so a focused login button does not click and sign in a second time.
+                e.Handled = true;
             }
         }
 
