@@ -34,16 +34,16 @@ namespace MeetingBar.Universals.DBQuery
                 {
                     list.Add(new ContactDetail()
                     {
-                        ID = reader.IsDBNull(0) ? null : reader.GetString(0),
-                        NickName = reader.IsDBNull(1) ? null : reader.GetString(1),
-                        RealName = reader.IsDBNull(2) ? null : reader.GetString(2),
-                        Mobile = reader.IsDBNull(3) ? null : reader.GetString(3),
-                        AreaCode = reader.IsDBNull(4) ? null : reader.GetString(4),
-                        HeadImg = reader.IsDBNull(5) ? null : reader.GetString(5),
-                        Position = reader.IsDBNull(6) ? null : reader.GetString(6),
-                        CompanyGroupID = reader.IsDBNull(7) ? null : reader.GetString(7),
-                        CompanyName = reader.IsDBNull(8) ? null : reader.GetString(8),
-                        GroupTag = reader.IsDBNull(9) ? null : reader.GetString(9),
+                        ID = Text(reader, 0),
+                        NickName = Text(reader, 1),
+                        RealName = Text(reader, 2),
+                        Mobile = Text(reader, 3),
+                        AreaCode = Text(reader, 4),
+                        HeadImg = Text(reader, 5),
+                        Position = Text(reader, 6),
+                        CompanyGroupID = Text(reader, 7),
+                        CompanyName = Text(reader, 8),
+                        GroupTag = Text(reader, 9),
                     });
                 }
             }

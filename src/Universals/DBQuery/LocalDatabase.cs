@@ -34,6 +34,14 @@ namespace MeetingBar.Universals.DBQuery
             return cmd;
         }
 
+        /// <summary>
+        /// The column's text, or null for a NULL.
+        /// </summary>
+        protected static string Text(SqliteDataReader reader, int column)
+        {
+            return reader.IsDBNull(column) ? null : reader.GetString(column);
+        }
+
         protected void Execute(string sql, params object[] values)
         {
             using (var cmd = Command(sql, values))

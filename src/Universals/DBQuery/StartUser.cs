@@ -24,8 +24,8 @@ namespace MeetingBar.Universals.DBQuery
             {
                 if (reader.Read())
                 {
-                    Account = reader.IsDBNull(0) ? null : reader.GetString(0);
-                    Pwd = reader.IsDBNull(1) ? null : reader.GetString(1);
+                    Account = Text(reader, 0);
+                    Pwd = Text(reader, 1);
                 }
             }
         }
