@@ -58,10 +58,12 @@ namespace MeetingServer
         public static string Md5(string text) =>
             Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
 
-        /// <summary>An empty area code means 86, the client's default.</summary>
+        /// <summary>The area code without its "+"; an empty one means 86, the client's default.</summary>
+        public static string AreaCode(string areaCode) => string.IsNullOrEmpty(areaCode) ? "86" : areaCode.TrimStart('+');
+
         public static User FindUser(string areaCode, string mobile)
         {
-            var code = string.IsNullOrEmpty(areaCode) ? "86" : areaCode.TrimStart('+');
+            var code = AreaCode(areaCode);
             return Users.Values.FirstOrDefault(u => u.AreaCode == code && u.Mobile == mobile);
         }
 
@@ -149,7 +151,7 @@ namespace MeetingServer
         /// <summary>null when the code is right (it is used up then), else the failure code: 150001 none or expired, 150002 wrong.</summary>
         public static string CheckSmsCode(string type, string areaCode, string mobile, string code)
         {
-            var key = (type, (string.IsNullOrEmpty(areaCode) ? "86" : areaCode).TrimStart('+'), mobile ?? "");
+            var key = (type, AreaCode(areaCode), mobile ?? "");
             if (!SmsCodes.TryGetValue(key, out var sent) || sent.Expires < DateTime.UtcNow)
             {
                 return "150001";

@@ -37,7 +37,7 @@ namespace MeetingServer.Routes
                 {
                     return Api.Fail("140000");
                 }
-                var areaCode = string.IsNullOrEmpty(b.areaCode) ? "86" : b.areaCode.TrimStart('+');
+                var areaCode = Store.AreaCode(b.areaCode);
                 lock (Store.Lock)
                 {
                     if (Store.FindUser(areaCode, b.mobile) != null)
