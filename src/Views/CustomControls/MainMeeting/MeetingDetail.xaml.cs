@@ -1,5 +1,7 @@
+using MeetingBar.MeetingScenes;
 using MeetingBar.Models.MeetingModels;
 using MeetingBar.Universals;
+using MeetingBar.ViewModels.MeetingSceneViewModels;
 using MeetingBar.ViewModels.MeetingViewModels;
 using System;
 using System.Windows;
@@ -72,6 +74,18 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             catch
             {
             }
+        }
+
+        /// <summary>
+        /// Gets the meeting's scene keys and opens its 3D room in the callback.
+        /// </summary>
+        private void BtnEnterRoom_Click(object sender, RoutedEventArgs e)
+        {
+            SceneKeysViewModel vm = new SceneKeysViewModel();
+            vm.GetMeetingKeys(meeting.ID, keys =>
+            {
+                MeetingSceneManager.Instance.Open3dWindow(TdWindowType.MeetingRoom, keys.meetingKey, null, Window.GetWindow(this), keys.memberKey);
+            }, SceneKeysViewModel.KeyType.meeting);
         }
     }
 }
