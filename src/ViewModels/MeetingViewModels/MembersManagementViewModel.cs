@@ -115,7 +115,13 @@ namespace MeetingBar.ViewModels.MeetingViewModels
             }, new { groupId = groupId, ids = ids });
             if (!string.IsNullOrEmpty(response))
             {
-                DataRequestAdapter.ResponseInfo(response, act);
+                DataRequestAdapter.ResponseInfo(response, ok =>
+                {
+                    if (ok)
+                    {
+                        act?.Invoke(true);
+                    }
+                });
             }
         }
 
@@ -128,7 +134,13 @@ namespace MeetingBar.ViewModels.MeetingViewModels
             }, new { groupId = groupId, ids = ids });
             if (!string.IsNullOrEmpty(response))
             {
-                DataRequestAdapter.ResponseInfo(response, act);
+                DataRequestAdapter.ResponseInfo(response, ok =>
+                {
+                    if (ok)
+                    {
+                        act?.Invoke(true);
+                    }
+                });
             }
         }
     }

@@ -169,6 +169,9 @@ namespace MeetingBar.Views.Windows
                 Meetings.RefreshMeetings();
 
                 GlobalData.AllContactDetail.Clear();
+                GlobalData.AllGroupInfo.Clear();
+                ContactsViewModel.Instance.ContactDetails?.Clear();
+                ContactsViewModel.Instance.GroupInfos?.Clear();
             }
 
         }

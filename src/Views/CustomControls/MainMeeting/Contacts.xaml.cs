@@ -265,6 +265,8 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                                         GlobalData.AllContactDetail.Remove(ccvm.ContactDetailInfo.ID);
                                     }
 
+                                    ccvm.DeleteContactFromDb(ccvm.ContactDetailInfo.ID);
+
                                     // lvContacts.Items reflects the search filter, so while a
                                     // search is active this counts only the matching contacts.
                                     expContacts.Uid = (lvContacts.Items.Count).ToString();
