@@ -38,9 +38,12 @@ namespace MeetingBar.Tests
             Assert.Equal(new[] { "2", "5" }, files.Select(f => f.FileSize));
             Assert.Equal("notes.docx", files[0].FileID);
 
+            // The list on screen keeps the same collection, so a refresh after a search reaches it.
+            var shown = FileViewModel.Instance.MeetingFiles;
             SetFilesDir(Path.Combine(dir, "missing"));
             FileViewModel.Instance.GetLocalMeetingFiles();
-            Assert.Empty(FileViewModel.Instance.MeetingFiles);
+            Assert.Same(shown, FileViewModel.Instance.MeetingFiles);
+            Assert.Empty(shown);
         }
 
         [Fact]

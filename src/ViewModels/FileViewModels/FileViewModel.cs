@@ -65,24 +65,28 @@ namespace MeetingBar.ViewModels.FileViewModels
                 });
             if (files != null)
             {
-                MeetingFiles = new ObservableCollection<MeetingFile>(files);
+                MeetingFiles.Clear();
+                foreach (var f in files)
+                {
+                    MeetingFiles.Add(f);
+                }
             }
             act?.Invoke(files != null && files.Count > 0);
         }
 
         /// <summary>
-        /// Lists the files in GlobalData.MeetingFilesDir (not its subfolders). A missing folder
-        /// gives an empty list.
+        /// Refills MeetingFiles in place with the files in GlobalData.MeetingFilesDir (not its
+        /// subfolders). A missing folder gives an empty list.
         /// </summary>
         public void GetLocalMeetingFiles()
         {
-            var files = new ObservableCollection<MeetingFile>();
+            MeetingFiles.Clear();
             string dir = GlobalData.MeetingFilesDir;
             if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir))
             {
                 foreach (var fi in new DirectoryInfo(dir).GetFiles())
                 {
-                    files.Add(new MeetingFile
+                    MeetingFiles.Add(new MeetingFile
                     {
                         FileID = fi.Name,
                         FileName = fi.Name,
@@ -92,7 +96,6 @@ namespace MeetingBar.ViewModels.FileViewModels
                     });
                 }
             }
-            MeetingFiles = files;
         }
 
         /// <summary>

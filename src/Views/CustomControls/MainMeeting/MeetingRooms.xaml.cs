@@ -39,6 +39,8 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             {
                 btnSetAuthorization.Width = 86;
             }
+            // Authorization is the company's window, so only a user in a company gets the button.
+            btnSetAuthorization.Visibility = string.IsNullOrEmpty(GlobalData.UserDetailInfo.companyGroupId) ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void BtnSetAuthorization_Click(object sender, RoutedEventArgs e)
