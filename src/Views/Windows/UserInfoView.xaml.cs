@@ -356,6 +356,7 @@ namespace MeetingBar.Views.Windows
             {
                 if (!String.IsNullOrEmpty(GlobalData.UserDetailInfo.headImg))
                 {
+                    borderAlias.Visibility = Visibility.Hidden;
                     imgAvatar.Source = MeetingBar.Universals.FileCache.ImageCache(MeetingBar.Universals.GlobalData.UserDetailInfo.headImg, Universals.FileCache.ImageType.Avatars);
                 }
             };

@@ -379,6 +379,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             {
                 if (!string.IsNullOrEmpty(Universals.GlobalData.UserDetailInfo.headImg))
                 {
+                    borderAlias.Visibility = Visibility.Hidden;
                     imgAvatar.Source = Universals.FileCache.ImageCache(Universals.GlobalData.UserDetailInfo.headImg, Universals.FileCache.ImageType.Avatars);
                 }
             };
