@@ -3,7 +3,8 @@ namespace MeetingServer.Routes
     /// <summary>
     /// Companies and room purchases. A company comes only from activating a room, and activation, adding a room
     /// with a code and renewal are purchases that always refuse (170000); so no user ever has a company: the
-    /// company routes answer 250005 (joined no company), and 260003 for a company's detail.
+    /// company's detail reads as null and the user's companies as an empty list, and the company actions answer
+    /// 250005 (joined no company).
     /// </summary>
     public static class CompanyRoutes
     {
@@ -14,9 +15,10 @@ namespace MeetingServer.Routes
                 app.MapPost(path, () => Api.Fail("170000")).RequireToken();
             }
 
-            app.MapGet("/api/companyGroup/detail", () => Api.Fail("260003")).RequireToken();
+            app.MapGet("/api/companyGroup/detail", () => Api.Ok()).RequireToken();
+            app.MapGet("/api/companyGroup/all/list", () => Api.Ok(new object[0])).RequireToken();
 
-            foreach (var path in new[] { "/api/companyGroupMember/list", "/api/companyGroup/quit", "/api/companyGroup/all/quit", "/api/companyGroup/all/list" })
+            foreach (var path in new[] { "/api/companyGroupMember/list", "/api/companyGroup/quit", "/api/companyGroup/all/quit" })
             {
                 app.MapGet(path, () => Api.Fail("250005")).RequireToken();
             }
