@@ -106,29 +106,22 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                 || (cd.Mobile != null && cd.Mobile.Contains(txt))));
         }
 
-        public async void AddGroupMembersAsync(string groupId, List<string> ids, Action<bool> act = null)
+        public void AddGroupMembersAsync(string groupId, List<string> ids, Action<bool> act = null)
         {
-            string addUrl = GlobalData.Host + "/api/memberGroupMember/add";
-            string response = await DataRequestAdapter.HttpPostRequestDataAsync(addUrl, new Dictionary<string, string>
-            {
-                { "token", GlobalData.Account.token }
-            }, new { groupId = groupId, ids = ids });
-            if (!string.IsNullOrEmpty(response))
-            {
-                DataRequestAdapter.ResponseInfo(response, ok =>
-                {
-                    if (ok)
-                    {
-                        act?.Invoke(true);
-                    }
-                });
-            }
+            PostGroupMembersAsync("/api/memberGroupMember/add", groupId, ids, act);
         }
 
-        public async void DeleteGroupMembersAsync(string groupId, List<string> ids, Action<bool> act = null)
+        public void DeleteGroupMembersAsync(string groupId, List<string> ids, Action<bool> act = null)
         {
-            string deleteUrl = GlobalData.Host + "/api/memberGroupMember/batch/delete";
-            string response = await DataRequestAdapter.HttpPostRequestDataAsync(deleteUrl, new Dictionary<string, string>
+            PostGroupMembersAsync("/api/memberGroupMember/batch/delete", groupId, ids, act);
+        }
+
+        /// <summary>
+        /// Posts the group's member ids to path; act(true) runs only when the service accepted them.
+        /// </summary>
+        private async void PostGroupMembersAsync(string path, string groupId, List<string> ids, Action<bool> act)
+        {
+            string response = await DataRequestAdapter.HttpPostRequestDataAsync(GlobalData.Host + path, new Dictionary<string, string>
             {
                 { "token", GlobalData.Account.token }
             }, new { groupId = groupId, ids = ids });
