@@ -52,6 +52,7 @@ namespace MeetingBar.MeetingScenes
             System.Drawing.Image im = System.Drawing.Image.FromFile(originImage);
             double imageWidth = im.Width;
             double imageHeight = im.Height;
+            im.Dispose();
             // Only a flag of "2" sizes the image for cropping and enables dragging; any other flag
             // leaves the image at its natural layout, not movable.
             if (flag == "2")

@@ -16,9 +16,9 @@ namespace MeetingBar.MeetingScenes
     {
         #region 映射常量
 
-        public static Dictionary<int, int> NormalKeyMapDic { get; set; }
+        public static Dictionary<int, int> NormalKeyMapDic { get; set; } = new Dictionary<int, int>();
 
-        public static Dictionary<int, int> ShiftKeyMapDic { get; set; }
+        public static Dictionary<int, int> ShiftKeyMapDic { get; set; } = new Dictionary<int, int>();
 
         #endregion
 
@@ -29,7 +29,7 @@ namespace MeetingBar.MeetingScenes
         {
             string KeyMapPath= System.IO.Path.Combine(Utility.BaseDir, @"KeyMap.txt");
 
-            // When the file is missing, both tables stay null and only a message is shown.
+            // When the file is missing, both tables stay empty and only a message is shown.
             if (File.Exists(KeyMapPath))
             {
                 NormalKeyMapDic = new Dictionary<int, int>();

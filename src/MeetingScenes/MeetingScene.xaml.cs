@@ -127,6 +127,7 @@ namespace MeetingBar.MeetingScenes
         private void MeetingScene_Closed(object sender, EventArgs e)
         {
             SceneManager.Current3dWindow = null;
+            SceneManager.CloseTdWindowEvent -= new MeetingSceneManager.CloseTdWindowEventHandler(CloseTdWindow);
         }
 
         //场景交互时鼠标进入

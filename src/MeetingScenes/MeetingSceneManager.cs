@@ -259,6 +259,9 @@ namespace MeetingBar.MeetingScenes
 								Marshal.FreeHGlobal(memberKey);
 								Marshal.FreeHGlobal(meetingKey);
 								Marshal.FreeHGlobal(msgId);
+								Marshal.FreeHGlobal(packet);
+								Marshal.FreeHGlobal(uuidInfo);
+								Marshal.FreeHGlobal(strDataInfo);
 							}
 							else
 							{
@@ -511,6 +514,8 @@ namespace MeetingBar.MeetingScenes
 					IntPtr username2 = Marshal.StringToHGlobalAnsi(username);
 
 					MeetingSceneManager.Instance.m_3dInterface.StartLiveShow((sbyte*)name, (sbyte*)username2);
+					Marshal.FreeHGlobal(name);
+					Marshal.FreeHGlobal(username2);
 				}
 				else
 				{
@@ -580,6 +585,7 @@ namespace MeetingBar.MeetingScenes
 					{
 						nint yushu2 = MeetingSceneManager.Instance.MarshalManagedToNative(realName);
 						MeetingSceneManager.Instance.m_3dInterface.SendUUIDName((sbyte*)yushu1, (sbyte*)yushu2);
+						Marshal.FreeHGlobal(yushu2);
 					}
 				}
 			}
@@ -669,6 +675,7 @@ namespace MeetingBar.MeetingScenes
 							break;
 					}
 					hintString += "!";
+					MeetingBar.Views.InfoBox.Show(hintString, "", MessageBoxButton.OK);
 				}
 			}
 			else
