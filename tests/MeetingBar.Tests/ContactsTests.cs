@@ -55,5 +55,25 @@ namespace MeetingBar.Tests
             Assert.True(done);
             Assert.Equal(new[] { bob, ann }, gmvm.MemberDetails.ToArray());
         }
+
+        [Fact]
+        public void SearchesSkipContactsWithoutNameOrMobile()
+        {
+            var cvm = new ContactsViewModel();
+            cvm.ContactDetails = new ObservableCollection<ContactDetail>
+            {
+                new ContactDetail { ID = "1", NickName = null, GroupTag = "#", Mobile = "13800000001" },
+                new ContactDetail { ID = "2", NickName = "Ann", GroupTag = "A", Mobile = null },
+            };
+            Assert.Equal(new[] { "1" }, cvm.SearchContacts("138").Select(c => c.ID));
+
+            var civm = new CompanyInfoViewModel();
+            civm.TransferMembers = new ObservableCollection<ContactDetail>
+            {
+                new ContactDetail { ID = "3", RealName = null, Mobile = null },
+                new ContactDetail { ID = "4", RealName = "张三", Mobile = "13800000004" },
+            };
+            Assert.Equal(new[] { "4" }, civm.SearchContacts("张").Select(c => c.ID));
+        }
     }
 }

@@ -128,7 +128,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                 },
                 new Dictionary<string, string>
                 {
-                    { "companyGroupId", "" }
+                    { "companyGroupId", id }
                 });
             // act(false) covers both a failed request and an empty member list.
             if (CompanyGroupInfos != null && CompanyGroupInfos.Count > 0)
@@ -165,7 +165,11 @@ namespace MeetingBar.ViewModels.MeetingViewModels
             // happens.
             if (members != null && members.Count > 0)
             {
-                members.FirstOrDefault(m => m.ID.Equals(superID)).IsCreator = "1";                
+                ContactDetail creator = members.FirstOrDefault(m => m.ID.Equals(superID));
+                if (creator != null)
+                {
+                    creator.IsCreator = "1";
+                }
                 // OrderByDescending on the IsCreator string puts "1" ahead of null, empty or "0".
                 // The sort is stable, so the other members keep the order the server returned.
                 MemberDetails = new ObservableCollection<ContactDetail>(members.OrderByDescending(m => m.IsCreator));
@@ -227,7 +231,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                     // The match is a case-sensitive substring test on the real name or the mobile
                     // number.
                     resultGroups = new ObservableCollection<ContactDetail>(
-                        TransferMembers.Where(cd => cd.RealName.Contains(txt) || cd.Mobile.Contains(txt)));
+                        TransferMembers.Where(cd => (cd.RealName != null && cd.RealName.Contains(txt)) || (cd.Mobile != null && cd.Mobile.Contains(txt))));
                 }
             }
 
@@ -359,7 +363,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                         {
                             m.memberVo.NickName = GlobalData.AllContactDetail[m.memberVo.ID].NickName;
                         }
-                        else if (m.memberVo.Mobile.EndsWith(m.memberVo.NickName.Substring(1)))
+                        else if (!string.IsNullOrEmpty(m.memberVo.NickName) && m.memberVo.Mobile != null && m.memberVo.Mobile.EndsWith(m.memberVo.NickName.Substring(1)))
                         {
                         }
                         // Only the member with isSuper "1" is marked as creator. When that member

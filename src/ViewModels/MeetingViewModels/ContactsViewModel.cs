@@ -219,6 +219,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                 {
                                     cd.NickName = ci.NickName;
                                     string gtag = GetFirstLetter1(ci.NickName);
+                                    cd.GroupTag = gtag;
                                     cid.UpdateNickName(cd.ID, ci.NickName, gtag);
                                 }
 
@@ -232,6 +233,8 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                 contactIDs.Add(ci.FriendID);
                             }                            
                         }
+                        // Rows of contacts no longer in the address book are not shown.
+                        cds.RemoveAll(c => !contactInfos.Any(ci => ci.FriendID.Equals(c.ID)));
                     }
                     else
                         contactIDs = contactInfos.Select(c => c.FriendID).ToList();
@@ -332,6 +335,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                     {
                                         cd.NickName = ci.NickName;
                                         string gtag = GetFirstLetter1(ci.NickName);
+                                        cd.GroupTag = gtag;
                                         cid.UpdateNickName(cd.ID, ci.NickName, gtag);
                                     }
 
@@ -345,6 +349,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                     contactIDs.Add(ci.FriendID);
                                 }
                             }
+                            cds.RemoveAll(c => !contactInfos.Any(ci => ci.FriendID.Equals(c.ID)));
                         }
                         else
                             contactIDs = contactInfos.Select(c => c.FriendID).ToList();
@@ -511,7 +516,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                     // NickName and Mobile are matched with case-sensitive Contains. The tag test
                     // compares against the upper-cased input, so a single letter like "z" also
                     // returns everyone filed under Z.
-                    sources = new ObservableCollection<ContactDetail>(ContactDetails.Where(cd => cd.NickName.Contains(txt) || cd.GroupTag.Equals(txt.ToUpper()) || cd.Mobile.Contains(txt)));                    
+                    sources = new ObservableCollection<ContactDetail>(ContactDetails.Where(cd => (cd.NickName != null && cd.NickName.Contains(txt)) || cd.GroupTag.Equals(txt.ToUpper()) || (cd.Mobile != null && cd.Mobile.Contains(txt))));                    
                 }
             }
             // The result is null when the contact list is not loaded or is empty, even for an
@@ -938,12 +943,11 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                 // The status code is compared as a string, and ToLower does not change digits.
                 if (code.ToLower() == "200")
                 {
-                    // The list entry is found by an ID that ends with id, while the cache is keyed
-                    // by the exact id. When no group matches, Contains is false and nothing is
-                    // removed.
-                    if (GroupInfos != null && GroupInfos.Count > 0 && GroupInfos.Contains(GroupInfos.FirstOrDefault(g => g.ID.EndsWith(id))))
+                    // The list entry and the cache entry are both found by the exact id. When no
+                    // group matches, Contains is false and nothing is removed.
+                    if (GroupInfos != null && GroupInfos.Count > 0 && GroupInfos.Contains(GroupInfos.FirstOrDefault(g => g.ID.Equals(id))))
                     {
-                        GroupInfos.Remove(GroupInfos.FirstOrDefault(g => g.ID.EndsWith(id)));
+                        GroupInfos.Remove(GroupInfos.FirstOrDefault(g => g.ID.Equals(id)));
                         // The cache entry is removed only when a list entry was found.
                         if(GlobalData.AllGroupInfo.ContainsKey(id))
                         {
@@ -1108,7 +1112,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                         {
                             return "W";
                         }
-                        else if (chrAsc >= 52980 && chrAsc <= 53640)
+                        else if (chrAsc >= 52980 && chrAsc <= 53688)
                         {
                             return "X";
                         }

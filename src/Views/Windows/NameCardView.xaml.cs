@@ -40,9 +40,17 @@ namespace MeetingBar.Views.Windows
                     contact.CompanyGroupID = cd.CompanyGroupID;
                     contact.HeadImg = cd.HeadImg;
                     contact.CompanyName = cd.CompanyName;
+                    this.txtTitle.Text = contact.Position;
+                    this.txtCompany.Text = contact.CompanyName;
+                    if (!string.IsNullOrEmpty(contact.HeadImg))
+                    {
+                        imgAvatar.Source = FileCache.ImageCache(contact.HeadImg, FileCache.ImageType.Avatars);
+                        this.borderAlias.Visibility = Visibility.Collapsed;
+                    }
                 }));
 
-                // These fields are filled from contact right after the request is issued.
+                // These fields are filled from contact right after the request is issued, and
+                // title, company and avatar again when the fetched details arrive.
                 this.txtName.Text = contact.NickName;
                 this.txtTitle.Text = contact.Position;
                 this.txtCompany.Text = contact.CompanyName;

@@ -168,6 +168,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                         {
                             civm.AddCustomizationMembersAsync(companyID, arg.AddMembers, ok =>
                             {
+                                if (!ok) return;
                                 // The whole list is swapped for the dialog's result instead of
                                 // appending the new members.
                                 civm.CustomMembers = arg.Members;
@@ -188,6 +189,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                         {
                             civm.DeleteCustomizationMembersAsync(companyID, arg.DeleteMembers, ok =>
                             {
+                                if (!ok) return;
                                 // The remaining attendees from the dialog become the new list.
                                 civm.CustomMembers = new ObservableCollection<ContactDetail>(arg.Attendees);
                                 ShowFloatingInfo(this.TryFindResource("ResMembersRemoved").ToString() + "!");

@@ -436,7 +436,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             if (cd != null)
             {
                 // Remembered so SetContactView can pick the neighbouring contact after a delete.
-                contactIndex = lvContacts.SelectedIndex;
+                contactIndex = cvm.ContactDetails.IndexOf(cd);
                 ItemSelectStyle(cd);
                 ViewContactCard(cd);
                 // Selecting a contact removes the highlight from any group entry.
@@ -706,7 +706,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                     // Matches a substring of the name or mobile (case-sensitive), or a tag equal
                     // to the upper-cased text. For example, "a" matches tag "A" and names
                     // containing a lowercase "a".
-                    e.Accepted = cd.NickName.Contains(txt) || cd.GroupTag.Equals(txt.ToUpper()) || cd.Mobile.Contains(txt);
+                    e.Accepted = (cd.NickName != null && cd.NickName.Contains(txt)) || cd.GroupTag.Equals(txt.ToUpper()) || (cd.Mobile != null && cd.Mobile.Contains(txt));
                 }
             }
         }

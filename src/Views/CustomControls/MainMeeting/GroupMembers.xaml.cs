@@ -128,8 +128,9 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                             MembersManagementViewModel.Instance.AddGroupMembersAsync(groupID, arg.AddMembers, isAdded =>
                             {
                                 GroupInfo g = ContactsViewModel.Instance.GroupInfos.FirstOrDefault(g1 => g1.ID.Equals(groupID));
-                                // Replaces the cached group's member list with the returned list.
-                                g.Members = arg.Members.Select(m =>
+                                // Replaces the cached group's member list with the returned list,
+                                // less its two placeholders.
+                                g.Members = arg.Members.Skip(2).Select(m =>
                                 {
                                     return new GroupMember()
                                     {
@@ -159,7 +160,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                     mm.GroupName = TryFindResource("ResSeletMembersToRemove").ToString();
                     mm.ReturnAttendees += (object s1, MembersManagement.ReturnAttendeesArgs arg) =>
                     {
-                        ContactsViewModel.Instance.GroupInfos.FirstOrDefault(g => g.ID.Equals(groupID)).Members = arg.Attendees.Select(m =>
+                        ContactsViewModel.Instance.GroupInfos.FirstOrDefault(g => g.ID.Equals(groupID)).Members = arg.Attendees.Skip(2).Select(m =>
                         {
                             return new GroupMember()
                             {
@@ -282,7 +283,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                         {
 
                         }
-                        isEdit = !isEdit;
+                        isEdit = false;
 
                     });
             }
