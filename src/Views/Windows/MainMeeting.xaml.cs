@@ -41,6 +41,9 @@ namespace MeetingBar.Views.Windows
         /// </summary>
         private void MainMeeting_Closed(object sender, EventArgs e)
         {
+            // A closed window stays subscribed to Relogin; this keeps it from answering, so only
+            // the current window opens the login window.
+            relogin = false;
             if (!GlobalData.IsLoginOut)
             {
                 ChromiumBrowser.Instance.Dispose();
@@ -208,6 +211,8 @@ namespace MeetingBar.Views.Windows
 
                 //创建绑定元素
                 NewUserInfoView uv = new NewUserInfoView(this);
+                // The view of an earlier click is dropped, so one view stays in the panel.
+                gridUserInfo.Children.Clear();
                 uv.InfoClose += (n1, n2) =>
                 {
                     gridUserInfo.Visibility = Visibility.Collapsed;
@@ -295,12 +300,16 @@ namespace MeetingBar.Views.Windows
             MeetingContact.ContactCardContainer = gridRight;
             MeetingContact.SetSelect();
             MeetingContact.GetCompanyGroup();
-            // Creating a meeting from contacts switches back to the meetings tab and grid.
-            MeetingContact.MeetingCreated += (s, e) =>
-            {
-                rbMeetings.IsChecked = true;
-                SetVisibility(gridMeetings);
-            };
+            // Creating a meeting from contacts switches back to the meetings tab and grid. Removed
+            // first, so repeated visits keep one handler.
+            MeetingContact.MeetingCreated -= MeetingContact_MeetingCreated;
+            MeetingContact.MeetingCreated += MeetingContact_MeetingCreated;
+        }
+
+        private void MeetingContact_MeetingCreated(object sender, EventArgs e)
+        {
+            rbMeetings.IsChecked = true;
+            SetVisibility(gridMeetings);
         }
 
         private void ViewFile()

@@ -103,7 +103,7 @@ namespace MeetingBar.Views.Windows
                 imgShow.Visibility = System.Windows.Visibility.Collapsed;
                 
                 // The file is read here only for its pixel width and height.
-                System.Drawing.Image image = System.Drawing.Image.FromFile(ofd.FileName);
+                using System.Drawing.Image image = System.Drawing.Image.FromFile(ofd.FileName);
                 double w = image.Width;
                 double h = image.Height;
 

@@ -251,18 +251,23 @@ namespace MeetingBar.Views.Windows
                     InfoBox.Show("名字长度不能超过30个字符", "提示", MessageBoxButton.OK);
                     txtEditUserName.Text = txtUserName.Text;
                     // Too long: the shown name is restored and edit mode ends without a request.
-                    isEdit = !isEdit;
+                    // Set, not flipped, so a commit re-entered while the message shows cannot
+                    // reopen it.
+                    isEdit = false;
+                    borderUserName.Visibility = Visibility.Hidden;
+                    txtUserName.Visibility = Visibility.Visible;
                     return;
                 }
 
                 // The row, the text and GlobalData change only in the callback, after the request
-                // returns.
+                // returns; a name the server did not save closes the editor on the shown name.
                 avm.UpdateUserInfoAsync(txtEditUserName.Text, null, null, (bool ok) =>
                    {
                        borderUserName.Visibility = Visibility.Hidden;
                        txtUserName.Visibility = Visibility.Visible;
+                       isEdit = false;
+                       if (!ok) return;
                        txtUserName.Text = txtEditUserName.Text;
-                       isEdit = !isEdit;
                        //更改user数据
                        GlobalData.UserDetailInfo.realName = txtEditUserName.Text;
                        // Account.name is also updated because Loaded reads the name from it.
@@ -281,7 +286,9 @@ namespace MeetingBar.Views.Windows
                 {
                     InfoBox.Show("名字长度不能超过30个字符", "提示", MessageBoxButton.OK);
                     txtEditPosition.Text = txtPosition.Text;
-                    isEditPosi = !isEditPosi;
+                    isEditPosi = false;
+                    borderPosition.Visibility = Visibility.Hidden;
+                    txtPosition.Visibility = Visibility.Visible;
                     return;
                 }
 
@@ -289,8 +296,9 @@ namespace MeetingBar.Views.Windows
                 {
                     borderPosition.Visibility = Visibility.Hidden;
                     txtPosition.Visibility = Visibility.Visible;
+                    isEditPosi = false;
+                    if (!ok) return;
                     txtPosition.Text = txtEditPosition.Text;
-                    isEditPosi = !isEditPosi;
                     //更改user数据
                     GlobalData.UserDetailInfo.position = txtEditPosition.Text;
                 });

@@ -136,8 +136,8 @@ namespace MeetingBar.Views.CustomControls.Login
         {
             string phoneNum = txtPhoneNum.Text.Trim();
             // Trimmed before it is checked, hashed and stored, so surrounding spaces never become
-            // part of the password.
-            string pwd = txtPwd.Password.Trim();
+            // part of the password. While the password is shown, the visible box holds the edits.
+            string pwd = (txtPwdShow.Visibility == Visibility.Visible ? txtPwdShow.Text : txtPwd.Password).Trim();
             
             // On invalid input the method returns without sending a request and without any
             // message.

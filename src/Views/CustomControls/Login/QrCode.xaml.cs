@@ -18,6 +18,10 @@ namespace MeetingBar.Views.CustomControls.Login
         /// 60 ticks at one per second give a window of about 60 seconds.
         /// </summary>
         int checkCount = 0; // 计算检查次数 设置 60秒有效 检查1次/s
+        /// <summary>
+        /// Set while a login request is out or after one succeeded, so further "2" replies send none.
+        /// </summary>
+        bool isLoggingIn = false;
 
         public event EventHandler BackAccountLogin;
         public event EventHandler ShowRegister;
@@ -94,10 +98,13 @@ namespace MeetingBar.Views.CustomControls.Login
                         case "1":
                             break;
                         case "2":
+                            if (isLoggingIn) break;
+                            isLoggingIn = true;
                             qcvm.QrCodeLoginInfoAsync((ok) =>
                             {
                                 // The timer stops only on a successful sign-in. On failure polling
-                                // continues until the count runs out.
+                                // continues until the count runs out, and the next "2" tries again.
+                                isLoggingIn = ok;
                                 if (ok)
                                 {
                                     GlobalData.IsPwdLogin = false;

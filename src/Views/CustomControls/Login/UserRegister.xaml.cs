@@ -134,7 +134,7 @@ namespace MeetingBar.Views.CustomControls.Login
         private void AccountRegister()
         {
             var phoneNumber = txtPhoneNum.Text.Trim();
-            var pwdText= txtPwd.Password;
+            var pwdText= txtPwdShow.Visibility == Visibility.Visible ? txtPwdShow.Text : txtPwd.Password;
             var verificationCode = txtVerificationCode.Text.Trim(); 
             // Only the registration path checks the agreement box; for reset its row is collapsed.
             if (cbAgree.IsChecked != true)
@@ -168,7 +168,7 @@ namespace MeetingBar.Views.CustomControls.Login
         private void ForgetPassword()
         {
             var phoneNumber = txtPhoneNum.Text.Trim();
-            var pwdText = txtPwd.Password;
+            var pwdText = txtPwdShow.Visibility == Visibility.Visible ? txtPwdShow.Text : txtPwd.Password;
             var verificationCode = txtVerificationCode.Text.Trim();
             if (string.IsNullOrEmpty(txtVerificationCode.Text.Trim()))
             {
@@ -253,8 +253,8 @@ namespace MeetingBar.Views.CustomControls.Login
         {
             txtPwd.Visibility = Visibility.Visible;
             txtPwdShow.Visibility = Visibility.Collapsed;
-            // Edits made while the password is shown reach the PasswordBox only here, and the
-            // PasswordBox is what the submit paths read.
+            // Edits made while the password is shown reach the PasswordBox only here; until then the
+            // submit paths read the shown box.
             txtPwd.Password = txtPwdShow.Text;
         }
     }

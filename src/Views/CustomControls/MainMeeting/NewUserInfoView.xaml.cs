@@ -236,19 +236,24 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                 if (nameByte.Length > 60)
                 {
                     InfoBox.Show(this.TryFindResource("ResNameLength").ToString(), "", MessageBoxButton.OK);
-                    // Over the limit, the shown name is restored into the editor and the edit
-                    // state is closed.
+                    // Over the limit, the shown name is restored into the editor and the editor is
+                    // closed. Set, not flipped, so a commit re-entered while the message shows
+                    // cannot reopen it.
                     txtEditUserName.Text = txtUserName.Text;
-                    isEdit = !isEdit;
+                    isEdit = false;
+                    borderUserName.Visibility = Visibility.Hidden;
+                    txtUserName.Visibility = Visibility.Visible;
                 }
                 else
                     avm.UpdateUserInfoAsync(txtEditUserName.Text, null, null, ok =>
                     {
-                        // The display and isEdit are only updated here, when the request returns.
+                        // The display and isEdit are only updated here, when the request returns. A
+                        // name the server did not save closes the editor on the shown name.
                         borderUserName.Visibility = Visibility.Hidden;
                         txtUserName.Visibility = Visibility.Visible;
+                        isEdit = false;
+                        if (!ok) return;
                         txtUserName.Text = txtEditUserName.Text;
-                        isEdit = !isEdit;
 
                         // Both realName and Account.name are updated, so views reading either
                         // field see the new name.
@@ -297,15 +302,18 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                 {
                     InfoBox.Show(this.TryFindResource("ResNameLength").ToString(), "", MessageBoxButton.OK);
                     txtEditPosition.Text = txtPosition.Text;
-                    isEditPosi = !isEditPosi;
+                    isEditPosi = false;
+                    borderPosition.Visibility = Visibility.Hidden;
+                    txtPosition.Visibility = Visibility.Visible;
                 }
                 else
                     avm.UpdateUserInfoAsync(null, txtEditPosition.Text, null, ok =>
                     {
                         borderPosition.Visibility = Visibility.Hidden;
                         txtPosition.Visibility = Visibility.Visible;
+                        isEditPosi = false;
+                        if (!ok) return;
                         txtPosition.Text = txtEditPosition.Text;
-                        isEditPosi = !isEditPosi;
                         Universals.GlobalData.UserDetailInfo.position = txtEditPosition.Text;
                     });
             }

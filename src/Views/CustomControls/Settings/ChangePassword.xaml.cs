@@ -32,8 +32,9 @@ namespace MeetingBar.Views.CustomControls.Settings
         //重置密码
         private void ChangePwd_Click(object sender, RoutedEventArgs e)
         {
-            // Leading and trailing spaces are dropped before both validation and sending.
-            var pwd = this.txtPwd1.Password.Trim();
+            // Leading and trailing spaces are dropped before both validation and sending. While the
+            // password is shown, the plain box holds the edits.
+            var pwd = (this.txtPwdShow1.Visibility == Visibility.Visible ? this.txtPwdShow1.Text : this.txtPwd1.Password).Trim();
             if (VerifyPwd(pwd))
             {
                 avm.ResetPwd(this.txtVerificationCode.Text.Trim(), pwd,(ok) =>

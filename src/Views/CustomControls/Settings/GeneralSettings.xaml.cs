@@ -61,7 +61,7 @@ namespace MeetingBar.Views.CustomControls.Settings
         //文件目录设置
         private void BtnChangeDir_Click(object sender, RoutedEventArgs e)
         {
-            var dialog = new System.Windows.Forms.FolderBrowserDialog();
+            using var dialog = new System.Windows.Forms.FolderBrowserDialog();
             var result = dialog.ShowDialog();
 
             // A cancelled dialog or a blank path leaves the folder unchanged.

@@ -23,6 +23,8 @@ namespace MeetingBar.Views.CustomControls.Settings
         {
             InitializeComponent();
             Loaded += SettingsMenu_Loaded;
+            // A menu taken off the screen stops handling quits; the next Loaded subscribes again.
+            Unloaded += (s, e) => civm.QuitCompanyGroup -= Civm_QuitCompanyGroup;
         }
 
         private void SettingsMenu_Loaded(object sender, RoutedEventArgs e)
@@ -31,29 +33,33 @@ namespace MeetingBar.Views.CustomControls.Settings
             // Runs on every Loaded, so the page is chosen again each time the menu loads.
             GetGetCompanyGroup();
 
-            civm.QuitCompanyGroup += (n1, n2) =>
+            civm.QuitCompanyGroup += Civm_QuitCompanyGroup;
+        }
+
+        private void Civm_QuitCompanyGroup(object n1, string n2)
+        {
+            // Cleared on any quit. Only a quit other than "group" hides Rooms and moves to
+            // activation.
+            GlobalData.UserDetailInfo.companyGroupId="";
+            if (n2 != "group") //离开会议组，个人号进入
             {
-                // Cleared on any quit. Only a quit other than "group" hides Rooms and moves to
-                // activation.
-                GlobalData.UserDetailInfo.companyGroupId="";
-                if (n2 != "group") //离开会议组，个人号进入
-                {
-                    rbRooms.Visibility = Visibility.Hidden;
-                    rbActive.IsChecked = true;
-                    ViewContainer.Children.Clear();
-                    ViewActive();
-                }
-            };
+                rbRooms.Visibility = Visibility.Hidden;
+                rbActive.IsChecked = true;
+                ViewContainer.Children.Clear();
+                ViewActive();
+            }
         }
 
 
         //获取该账号详细信息
         public void GetGetCompanyGroup() 
         { 
-            // Cleared before the async call so the callback adds into an empty container.
+            // Cleared before the async call, and again in the callback so a page opened from the
+            // menu meanwhile is replaced, not stacked under the new one.
             ViewContainer.Children.Clear();
             ViewModels.MeetingViewModels.MeetingRoomsViewModel.Instance.GetMeetingRoomInfoAsync((ok) =>
             {
+                ViewContainer.Children.Clear();
                 if (ok)
                 {
                     // Rooms is shown only when the room info fetch succeeds; otherwise the
