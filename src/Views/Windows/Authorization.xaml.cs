@@ -46,9 +46,12 @@ namespace MeetingBar.Views.Windows
                 company = ci;
                 civm.GetConpanyGroupMemberAsync(ci.ID, (ok) =>
                 {
+                    // A failed or empty member load leaves the list and the Transfer arrow as they
+                    // are.
+                    if (!ok) return;
                     // The current user is administrator only when their own group entry has
                     // isSuper equal to "1"; only administrators see the Transfer arrow.
-                    if (civm.CompanyGroupInfos.FirstOrDefault(c => c.memberId.Equals(GlobalData.UserDetailInfo.id)).isSuper == "1")
+                    if (civm.CompanyGroupInfos.FirstOrDefault(c => c.memberId.Equals(GlobalData.UserDetailInfo.id))?.isSuper == "1")
                     {
                         IsAdmin = true;
                         Transfer.Visibility = Visibility.Visible;
@@ -126,7 +129,7 @@ namespace MeetingBar.Views.Windows
         {
             // The role is read again at click time from CompanyGroupInfos rather than from the
             // flag set at load.
-            if (civm.CompanyGroupInfos.FirstOrDefault(c => c.memberId.Equals(GlobalData.UserDetailInfo.id)).isSuper == "1")
+            if (civm.CompanyGroupInfos?.FirstOrDefault(c => c.memberId.Equals(GlobalData.UserDetailInfo.id))?.isSuper == "1")
             {
                 IsAdmin = true;
             }
@@ -211,8 +214,9 @@ namespace MeetingBar.Views.Windows
                         {
                             civm.AddCompanyMembersAsync(company.ID, arg.AddMembers, (ok) =>
                             {
-                                // The entries are appended locally after the server call instead
-                                // of reloading the member list.
+                                if (!ok) return;
+                                // The entries are appended locally once the server accepts them,
+                                // instead of reloading the member list.
                                 if (arg.Members.Count > 0)
                                 {
                                     foreach (ContactDetail m in arg.Members)
@@ -238,6 +242,7 @@ namespace MeetingBar.Views.Windows
                         {
                             civm.DeleteCompanyMembersAsync(company.ID, arg.DeleteMembers, (ok) =>
                             {
+                                if (!ok) return;
                                 // The bound list is replaced with the dialog's remaining
                                 // attendees.
                                 civm.MemberDetails = new ObservableCollection<ContactDetail>(arg.Attendees);

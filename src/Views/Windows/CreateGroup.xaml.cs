@@ -295,9 +295,9 @@ namespace MeetingBar.Views.Windows
                     }
                     this.treeMemberItems.ForEach(m =>
                     {
-                        // Tree items are matched with EndsWith, so every tree item whose Uid ends
-                        // in this ID changes state along with it.
-                        if (m.Uid.EndsWith(mi.Uid))
+                        // The same person may appear under several groups, so every tree item
+                        // with this ID changes state along with it.
+                        if (m.Uid.Equals(mi.Uid))
                         {
                             m.SetState(SelectState.CanUnselect);
                         }
@@ -331,7 +331,7 @@ namespace MeetingBar.Views.Windows
                 }
                 this.treeMemberItems.ForEach(m =>
                 {
-                    if (m.Uid.EndsWith(mi.Uid))
+                    if (m.Uid.Equals(mi.Uid))
                     {
                         m.SetState(SelectState.CanSelect);
                     }
@@ -367,7 +367,7 @@ namespace MeetingBar.Views.Windows
                 }
                 this.treeMemberItems.ForEach(m =>
                 {
-                    if (m.Uid.EndsWith(mi.Uid))
+                    if (m.Uid.Equals(mi.Uid))
                     {
                         m.SetState(SelectState.CanSelect);
                     }

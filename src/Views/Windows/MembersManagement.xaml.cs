@@ -256,10 +256,11 @@ namespace MeetingBar.Views.Windows
                     }
                 }
 
-                // The five-person cap applies only to unpaid Member mode and counts everything in
-                // SelectContacts, including preloaded members or the current user. For example,
-                // the owner plus four picks gives Count 5, so a sixth pick is refused.
-                if (!isPaid && mt == MemberType.Member && mmvm.SelectContacts.Count >= 5)
+                // The five-person cap applies only to additions in unpaid Member mode and counts
+                // everything in SelectContacts, including preloaded members or the current user.
+                // For example, the owner plus four picks gives Count 5, so a sixth pick is refused.
+                // A Delete-mode pick removes a member, so the cap does not refuse it.
+                if (!isPaid && mt == MemberType.Member && ct != CommandType.Delete && mmvm.SelectContacts.Count >= 5)
                 {
                     InfoBox.Show(this.TryFindResource("ResSupports5").ToString(), "", MessageBoxButton.OK);
                     return;

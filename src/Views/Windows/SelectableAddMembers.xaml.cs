@@ -32,7 +32,7 @@ namespace MeetingBar.Views.Windows
         private List<MemberItem> contacts = new List<MemberItem>();
 
         // 选中的成员ID
-        private List<ContactDetail> selectedDetails = null;
+        private List<ContactDetail> selectedDetails = new List<ContactDetail>();
 
         // 已有的企业成员ID
         private List<ContactDetail> companeMemberDetails = new List<ContactDetail>();
@@ -81,7 +81,7 @@ namespace MeetingBar.Views.Windows
             InitializeComponent();
             this.isPaid = paid;
             this.isGroup = isGroup;
-            this.selectedDetails = cds;
+            this.selectedDetails = cds ?? new List<ContactDetail>();
             this.maxCount = scale;
             this.isCompany = isCompany;
             this.Loaded += SelectableAddMembers_Loaded;
@@ -400,9 +400,9 @@ namespace MeetingBar.Views.Windows
 
                 treeMemberItems.ForEach(m =>
                 {
-                    // Tree items match on the end of their Uid, so any item whose Uid ends with
+                    // The same person may appear under several groups, so every tree item with
                     // this ID is updated.
-                    if (m.Uid.EndsWith(mi.Uid))
+                    if (m.Uid.Equals(mi.Uid))
                     {
                         m.SetState(SelectState.CanUnselect);
                     }
@@ -435,7 +435,7 @@ namespace MeetingBar.Views.Windows
 
                 treeMemberItems.ForEach(m =>
                 {
-                    if (m.Uid.EndsWith(mi.Uid))
+                    if (m.Uid.Equals(mi.Uid))
                     {
                         m.SetState(SelectState.CanSelect);
                     }
@@ -477,6 +477,7 @@ namespace MeetingBar.Views.Windows
                 ContactDetail model = cvm.SelectContacts.FirstOrDefault(sc => sc.ID.Equals(mi.Uid));
                 cvm.SelectContacts.Remove(model);
                 selectedDetails.Remove(model);
+                this.addMembers.Remove(mi.Uid);
 
                 // ids loses the ID only when the pick came through a tracked item.
                 if (memberItems.ContainsKey(mi.Uid))
@@ -488,7 +489,7 @@ namespace MeetingBar.Views.Windows
 
                 treeMemberItems.ForEach(m =>
                 {
-                    if (m.Uid.EndsWith(mi.Uid))
+                    if (m.Uid.Equals(mi.Uid))
                     {
                         m.SetState(SelectState.CanSelect);
                     }

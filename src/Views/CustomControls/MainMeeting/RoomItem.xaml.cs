@@ -161,6 +161,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             if (roomByte.Length > 60)
             {
                 InfoBox.Show(this.TryFindResource("ResNameLength").ToString(), "", MessageBoxButton.OK);
+                txtRoomName.Visibility = Visibility.Visible;
                 txtEditRoomName.Text = txtRoomName.Text;
                 isEdit = !isEdit;
             }
@@ -176,18 +177,18 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                     else
                     {
                         txtRoomName.Visibility = Visibility.Visible;
-                        txtEditRoomName.Visibility = Visibility.Hidden;
+                        txtEditRoomName.Text = txtRoomName.Text;
                         isEdit = !isEdit;
                     }
                 });
         }
 
         /// <summary>
-        /// Enter commits the room name.
+        /// Enter commits the room name while it is being edited.
         /// </summary>
         private void UserControl_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Enter)
+            if (e.Key == Key.Enter && isEdit)
             {
                 VerifyTextLength();
             }
