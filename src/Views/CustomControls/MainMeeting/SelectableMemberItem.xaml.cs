@@ -45,8 +45,8 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         typeof(SelectableMemberItem),
         new FrameworkPropertyMetadata((d, e) =>
         {
-            // An empty or null URL leaves the current avatar as it is. A non-empty one is loaded through
-            // FileCache in the avatar category.
+            // An empty or null URL leaves the current avatar as it is. A non-empty one is loaded
+            // through FileCache in the avatar category.
             if (!string.IsNullOrEmpty(e.NewValue as string))
                 (d as SelectableMemberItem).AvatarSource = FileCache.ImageCache(e.NewValue.ToString(),FileCache.ImageType.Avatars);
         }));
