@@ -286,7 +286,7 @@ namespace MeetingBar.Universals
             byte[] byStr = System.Text.UTF8Encoding.UTF8.GetBytes(str);
             for (int i = 0; i < byStr.Length; i++)
             {
-                sb.Append(@"%" + Convert.ToString(byStr[i], 16));
+                sb.Append(@"%" + byStr[i].ToString("x2"));
             }
 
             return (sb.ToString());
@@ -533,6 +533,7 @@ namespace MeetingBar.Universals
                         if (webResponse.StatusCode == HttpStatusCode.OK)
                         {
                             var responseString = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
+                            webResponse.Close();
                             if (!string.IsNullOrEmpty(responseString))
                             {
                                 return responseString;
@@ -721,11 +722,11 @@ namespace MeetingBar.Universals
                         {
                             feedPer.Invoke(e.ProgressPercentage);
                         };
-                        // true is passed on every completion, including failure or cancellation;
-                        // e.Error is not forwarded.
+                        // false is passed when the download failed or was cancelled; e.Error is not
+                        // forwarded.
                         webClient.DownloadFileCompleted += (s, e) =>
                         {
-                            isCompleted = true;
+                            isCompleted = e.Error == null && !e.Cancelled;
                             feedIsCom.Invoke(isCompleted);
                             webClient.Dispose();
                         };
@@ -757,7 +758,7 @@ namespace MeetingBar.Universals
 
                     webClient.DownloadFileCompleted += (s, e) =>
                     {
-                        isCompleted = true;
+                        isCompleted = e.Error == null && !e.Cancelled;
                         feedIsCom.Invoke(isCompleted, saveFileName);
                         webClient.Dispose();
                     };

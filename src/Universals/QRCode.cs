@@ -35,10 +35,10 @@ namespace MeetingBar.Universals
             qrCode = qrEncoder.Encode(qrString);
             // size is pixels per module: a 25-module matrix at the default 30 gives a 750 × 750
             // image.
-            Bitmap bit = new Bitmap(qrCode.Matrix.Width * size, qrCode.Matrix.Height * size);
+            using Bitmap bit = new Bitmap(qrCode.Matrix.Width * size, qrCode.Matrix.Height * size);
             // Sets only the stored DPI; the pixel count is unchanged.
             bit.SetResolution(280, 280);
-            Graphics gp = Graphics.FromImage(bit);
+            using Graphics gp = Graphics.FromImage(bit);
             gp.CompositingQuality = CompositingQuality.HighQuality;
             gp.SmoothingMode = SmoothingMode.HighQuality;
             gp.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -51,11 +51,10 @@ namespace MeetingBar.Universals
                     // light modules stay transparent in the PNG. The first array index is drawn
                     // along x.
                     if (qrCode.Matrix.InternalArray[i, j])
-                        gp.FillRectangle(new SolidBrush(Color.Black), i * size, j * size, size, size);
+                        gp.FillRectangle(Brushes.Black, i * size, j * size, size, size);
                 }
             }
             bit.Save(QrImagePath, ImageFormat.Png);
-            gp.Dispose();
 
             return QrImagePath;
         }

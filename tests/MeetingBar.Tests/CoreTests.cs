@@ -111,16 +111,18 @@ namespace MeetingBar.Tests
         }
 
         /// <summary>
-        /// Serves one request on 127.0.0.1 (a plain socket, answered with Connection: close) and hands it to
-        /// handle, which returns the response body. Awaiting served rethrows what handle threw.
+        /// Serves count requests one after another on 127.0.0.1 (a plain socket, each answered with
+        /// Connection: close) and hands each to handle, which returns the response body. Awaiting served
+        /// rethrows what handle threw.
         /// </summary>
-        private static string Serve(Func<Request, string> handle, out Task served)
+        private static string Serve(Func<Request, string> handle, out Task served, int count = 1)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             string prefix = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
             served = Task.Run(() =>
             {
+                for (int i = 0; i < count; i++)
                 using (var client = listener.AcceptTcpClient())
                 {
                     var stream = client.GetStream();
@@ -147,7 +149,7 @@ namespace MeetingBar.Tests
                     var bytes = Encoding.UTF8.GetBytes(text);
                     Write(stream, "HTTP/1.1 " + (error == null ? "200 OK" : "500 Error") + "\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n");
                     stream.Write(bytes, 0, bytes.Length);
-                    listener.Stop();
+                    if (i == count - 1) listener.Stop();
                     if (error != null) throw error;
                 }
             });
@@ -208,11 +210,16 @@ namespace MeetingBar.Tests
                 Assert.Equal("tok", req.Headers["token"]);
                 Assert.Equal("{\"id\":\"g1\",\"ids\":[\"a\",\"b\"]}", Encoding.UTF8.GetString(req.Body));
                 return "ok";
-            }, out served);
-            string result = await DataRequestAdapter.HttpPostRequestDataAsync(url + "api/memberGroup/delete",
-                new Dictionary<string, string> { ["token"] = "tok" }, new { id = "g1", ids = new[] { "a", "b" } });
+            }, out served, 3);
+            // A host takes two connections at a time, so a third post waits for good on a response left open.
+            for (int i = 0; i < 3; i++)
+            {
+                var post = DataRequestAdapter.HttpPostRequestDataAsync(url + "api/memberGroup/delete",
+                    new Dictionary<string, string> { ["token"] = "tok" }, new { id = "g1", ids = new[] { "a", "b" } });
+                Assert.Same(post, await Task.WhenAny(post, Task.Delay(10000)));
+                Assert.Equal("ok", await post);
+            }
             await served;
-            Assert.Equal("ok", result);
             Assert.Equal("", await DataRequestAdapter.HttpPostRequestDataAsync(ClosedUrl(), null, new { id = 1 }));
         }
 
@@ -246,6 +253,16 @@ namespace MeetingBar.Tests
             Assert.True(await done.Task);
             await served;
             Assert.Equal("downloaded 内容", File.ReadAllText(saved));
+
+            // A server error and a closed port are reported as failed downloads, by both overloads.
+            url = Serve(req => throw new FileNotFoundException(req.Path), out served);
+            var missing = new TaskCompletionSource<bool>();
+            DataRequestAdapter.DownloadFileAsync(url + "files/missing.txt", Path.Combine(dir, "missing.txt"), p => { }, ok => missing.TrySetResult(ok));
+            Assert.False(await missing.Task);
+            await Assert.ThrowsAsync<FileNotFoundException>(() => served);
+            var refused = new TaskCompletionSource<bool>();
+            DataRequestAdapter.DownloadFileAsync(ClosedUrl(), Path.Combine(dir, "refused.txt"), (ok, name) => refused.TrySetResult(ok));
+            Assert.False(await refused.Task);
             Directory.Delete(dir, true);
         }
     }

@@ -37,8 +37,9 @@ namespace MeetingBar.Views.Windows
         private FontStyle fontStyle = FontStyles.Normal;
         private TextDecorationCollection underLine = null;
         /// <summary>
-        /// Key and value are both the uploaded file's path, kept to restore its casing after the
-        /// HTML is lowercased. Adding the same path twice throws ArgumentException.
+        /// Key and value are both the uploaded file's path, kept to restore its casing wherever a
+        /// lowercased copy of it appears in the HTML. Adding the same path twice throws
+        /// ArgumentException.
         /// </summary>
         private Dictionary<string, string> imgDic = new Dictionary<string, string>();
 
@@ -129,15 +130,16 @@ namespace MeetingBar.Views.Windows
         {
             //这里是把RichTextBox里的格式转成符合Xaml语法的字符串，用到System.Windows.Markup.XamlWriter类
             string xamlText = System.Windows.Markup.XamlWriter.Save(rtbIntroduction.Document);
-            // Everything is lowercased here, image paths included.
-            string htmlText = HtmlConverter.ConvertXamlToHtml(xamlText,false).ToLower();
+            // HtmlConverter writes its tags and styles in lowercase; the user's text and the image
+            // paths keep their case.
+            string htmlText = HtmlConverter.ConvertXamlToHtml(xamlText,false);
 
             if (imgDic != null && imgDic.Count > 0)
             {
                 foreach (var itm in imgDic)
                 {
-                    // Example: "Pics/A.PNG" was lowered to "pics/a.png" and is put back as
-                    // "Pics/A.PNG". Any other text equal to the lowered path is replaced too.
+                    // Example: "pics/a.png" is put back as "Pics/A.PNG". Any other text equal to
+                    // the lowered path is replaced too.
                     htmlText = htmlText.Replace(itm.Key.ToLower(), itm.Value);
                 }
             }

@@ -38,13 +38,19 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             this.Unloaded += AllMeeting_Unloaded;
         }
         /// <summary>
-        /// Stops the clipboard polling. Loaded creates a fresh timer in the fetch callback.
+        /// Stops the clipboard polling and leaves the push and list events. Loaded creates a fresh
+        /// timer in the fetch callback and subscribes again.
         /// </summary>
         private void AllMeeting_Unloaded(object sender, RoutedEventArgs e)
         {
             if (timer != null)
             {
                 timer.Stop();
+            }
+            SocketIO.RefreshMeetings -= SocketIO_RefreshMeetings;
+            if (amvm != null)
+            {
+                amvm.MeetingDetailInfos.CollectionChanged -= MeetingDetailInfos_CollectionChanged;
             }
         }
 
@@ -75,31 +81,39 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                 SetSelect();
                 MonitorClipboardTimer();
 
-                amvm.MeetingDetailInfos.CollectionChanged += (s, arg) =>
-                {
-                    // Keeps the no-meeting hint in step with every later add or remove, including
-                    // deletions.
-                    ShowMeetingHint(amvm.MeetingDetailInfos.Count > 0);
-                };
+                amvm.MeetingDetailInfos.CollectionChanged -= MeetingDetailInfos_CollectionChanged;
+                amvm.MeetingDetailInfos.CollectionChanged += MeetingDetailInfos_CollectionChanged;
             },false);
             //需要读取剪贴板名片
             if (Unified.IsAcceptingInvitation)
             {
                 InvitationShow();
             }
-            // Server pushes arrive off the UI thread. Invoke runs the refresh on the dispatcher
-            // because it touches controls, and it blocks the socket thread until the refresh is
-            // done.
-            SocketIO.RefreshMeetings += (n1,n2) =>
-            {
-                //刷新会议UI
-                this.Dispatcher.Invoke(() =>
-                {
-                    RefreshMeetings();
-                });
-            };
+            SocketIO.RefreshMeetings -= SocketIO_RefreshMeetings;
+            SocketIO.RefreshMeetings += SocketIO_RefreshMeetings;
 
             SetCreateBtnWidth();
+        }
+
+        private void MeetingDetailInfos_CollectionChanged(object s, System.Collections.Specialized.NotifyCollectionChangedEventArgs arg)
+        {
+            // Keeps the no-meeting hint in step with every later add or remove, including
+            // deletions.
+            ShowMeetingHint(amvm.MeetingDetailInfos.Count > 0);
+        }
+
+        /// <summary>
+        /// Server pushes arrive off the UI thread. Invoke runs the refresh on the dispatcher
+        /// because it touches controls, and it blocks the socket thread until the refresh is
+        /// done.
+        /// </summary>
+        private void SocketIO_RefreshMeetings(object n1, EventArgs n2)
+        {
+            //刷新会议UI
+            this.Dispatcher.Invoke(() =>
+            {
+                RefreshMeetings();
+            });
         }
 
         /// <summary>

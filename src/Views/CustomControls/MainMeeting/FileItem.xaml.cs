@@ -209,13 +209,13 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
 
         private void BtnEditFileName_Click(object sender, RoutedEventArgs e)
         {
+            // Read before EditFileName, whose handler may already commit this item's edit.
+            bool wasEdit = isEdit;
             if (EditFileName != null)
                 EditFileName(this, null);
 
-            txtEditName.Focus();
-
             // The first click enters edit mode. A second click while editing commits the new name.
-            if (!isEdit) // isEdit默认为false, 第一次点击编辑按钮进入修改文件名
+            if (!wasEdit) // isEdit默认为false, 第一次点击编辑按钮进入修改文件名
             {
                 // 点击时，隐藏掉txtFileName，让borderEditName变为显示状态
                 txtFileName.Visibility = Visibility.Collapsed;
@@ -223,6 +223,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
 
                 // 把文件名放到borderEditName的内容中
                 txtEditName.Text = fileName;
+                txtEditName.Focus();
                 isEdit = !isEdit;
             }
             else
@@ -236,6 +237,9 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         {
             if (isEdit)
             {
+                // Cleared before the request goes out, so Enter, the focus leaving or a Rename
+                // click that follows sends nothing more.
+                isEdit = false;
                 // Encoding.Unicode is UTF-16, so most characters take 2 bytes and 60 bytes allows
                 // about 30 characters. For example, "report" is 6 characters, or 12 bytes. Only
                 // the base name is counted, not the extension.
@@ -244,9 +248,8 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                 {
                     InfoBox.Show(this.TryFindResource("ResFileNameLength").ToString(), "", MessageBoxButton.OK);
                     txtEditName.Text = fileName;
-                    // Puts back the last accepted name and clears isEdit, so the next Rename click
-                    // goes through the first branch again.
-                    isEdit = !isEdit;
+                    // Puts back the last accepted name. isEdit is already clear, so the next Rename
+                    // click goes through the first branch again.
                     return;
                 }
                 //第二次点击编辑按钮进入文件重命名逻辑
@@ -256,9 +259,12 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                     // 修改名字，会直接关闭显示框
                     borderEditName.Visibility = Visibility.Collapsed;
                     txtFileName.Visibility = Visibility.Visible;
-                    txtFileName.Text = txtEditName.Text + fileType;
-                    fileName = txtEditName.Text;
-                    isEdit = !isEdit;
+                    // A refused rename keeps the old name.
+                    if (ok)
+                    {
+                        txtFileName.Text = txtEditName.Text + fileType;
+                        fileName = txtEditName.Text;
+                    }
                 });
             }
         }
