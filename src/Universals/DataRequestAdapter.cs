@@ -56,12 +56,12 @@ namespace MeetingBar.Universals
                         // caller's dictionary is changed.
                         url += "?" + RequestParams(dic);
                     }
-                    var webClient = (HttpWebRequest)WebRequest.Create(url);
+                    var request = (HttpWebRequest)WebRequest.Create(url);
                     if (headers != null)
                     {
                         // SetHeaders also writes versionId and timestamp into the caller's headers
                         // dictionary.
-                        webClient.Headers = SetHeaders(headers); //http头
+                        request.Headers = SetHeaders(headers); //http头
                     }
                     // The callback is process-wide. Removing before adding keeps exactly one copy
                     // of the handler, however many requests run.
@@ -73,7 +73,7 @@ namespace MeetingBar.Universals
                     {
                         // HttpWebRequest throws WebException for 4xx and 5xx, so those statuses
                         // reach the catch below, not the status check.
-                        webResponse = (HttpWebResponse)webClient.GetResponse();
+                        webResponse = (HttpWebResponse)request.GetResponse();
                         if (webResponse.StatusCode != HttpStatusCode.OK)
                         {
                             webResponse.Close();
@@ -88,7 +88,7 @@ namespace MeetingBar.Universals
 
                     var responseString = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
                     webResponse.Close();
-                    webClient.Abort();
+                    request.Abort();
                     return responseString;
                 }
                 catch (Exception exst)
@@ -115,17 +115,17 @@ namespace MeetingBar.Universals
                     {
                         url += "?" + RequestParams(dic);
                     }
-                    var webClient = (HttpWebRequest)WebRequest.Create(url);
+                    var request = (HttpWebRequest)WebRequest.Create(url);
                     if (headers != null)
                     {
-                        webClient.Headers = SetHeaders(headers); //http头
+                        request.Headers = SetHeaders(headers); //http头
                     }
                     ServicePointManager.ServerCertificateValidationCallback -= RemoteCertificateValidate;
                     ServicePointManager.ServerCertificateValidationCallback += RemoteCertificateValidate;
                     HttpWebResponse webResponse;
                     try
                     {
-                        webResponse = (HttpWebResponse)webClient.GetResponse();
+                        webResponse = (HttpWebResponse)request.GetResponse();
                         if (webResponse.StatusCode == HttpStatusCode.OK)
                         {
                             var responseString = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
@@ -206,12 +206,12 @@ namespace MeetingBar.Universals
 
                         // Any failure in the request, read or parse is reduced to default(T); the
                         // exception is dropped.
-                        webClient.Abort();
+                        request.Abort();
                         webResponse = null;
                         return default(T);
                     }
                     webResponse.Close();
-                    webClient.Abort();
+                    request.Abort();
                     return result;
                 }
                 catch (Exception)
@@ -358,10 +358,10 @@ namespace MeetingBar.Universals
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="url"></param>
-        /// <param name="dicParams"></param>
+        /// <param name="headers"></param>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static Task<T> HttpPostRequestDataAsync<T>(string url, Dictionary<string, string> dicParams = null
+        public static Task<T> HttpPostRequestDataAsync<T>(string url, Dictionary<string, string> headers = null
             , object obj = null) where T : new()
         {
             // The body is serialized on the calling thread, before the task starts. A null obj
@@ -378,10 +378,10 @@ namespace MeetingBar.Universals
                 try
                 {
                     //创建一个HTTP请求  
-                    var webClient = (HttpWebRequest)WebRequest.Create(url);
-                    if (dicParams != null)
+                    var request = (HttpWebRequest)WebRequest.Create(url);
+                    if (headers != null)
                     {
-                        webClient.Headers = SetHeaders(dicParams); //http头
+                        request.Headers = SetHeaders(headers); //http头
                     }
                     HttpWebResponse webResponse;
                     //获取请求数据的字节数组
@@ -392,12 +392,12 @@ namespace MeetingBar.Universals
                         // Method, ContentType and ContentLength must be set before
                         // GetRequestStream, because headers are fixed once the request stream is
                         // opened.
-                        webClient.Method = "POST";
-                        webClient.ContentType = "application/json";
-                        webClient.ContentLength = byteArray.Length;
-                        var stream = webClient.GetRequestStream();
+                        request.Method = "POST";
+                        request.ContentType = "application/json";
+                        request.ContentLength = byteArray.Length;
+                        var stream = request.GetRequestStream();
                         stream.Write(byteArray, 0, byteArray.Length);
-                        webResponse = (HttpWebResponse)webClient.GetResponse();
+                        webResponse = (HttpWebResponse)request.GetResponse();
                         if (webResponse.StatusCode == HttpStatusCode.OK)
                         {
                             var responseString = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
@@ -475,13 +475,13 @@ namespace MeetingBar.Universals
                     {
                         // Connection, HTTP error and parse failures all return default(T), with
                         // nothing shown to the user.
-                        webClient.Abort();
+                        request.Abort();
                         webResponse = null;
                         return default(T);
                     }
 
                     webResponse.Close();
-                    webClient.Abort();
+                    request.Abort();
                 }
                 catch (Exception)
                 {
@@ -496,10 +496,10 @@ namespace MeetingBar.Universals
         /// http  post方式
         /// </summary>
         /// <param name="url"></param>
-        /// <param name="dicParams"></param>
+        /// <param name="headers"></param>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static Task<string> HttpPostRequestDataAsync(string url, Dictionary<string, string> dicParams = null
+        public static Task<string> HttpPostRequestDataAsync(string url, Dictionary<string, string> headers = null
            , object obj = null)
         {
             string postJson = string.Empty;
@@ -513,10 +513,10 @@ namespace MeetingBar.Universals
                 try
                 {
                     //创建一个HTTP请求  
-                    var webClient = (HttpWebRequest)WebRequest.Create(url);
-                    if (dicParams != null)
+                    var request = (HttpWebRequest)WebRequest.Create(url);
+                    if (headers != null)
                     {
-                        webClient.Headers = SetHeaders(dicParams); //http头
+                        request.Headers = SetHeaders(headers); //http头
                     }
                     HttpWebResponse webResponse;
                     //获取请求数据的字节数组
@@ -524,12 +524,12 @@ namespace MeetingBar.Universals
                     try
                     {
 
-                        webClient.Method = "POST";
-                        webClient.ContentType = "application/json";
-                        webClient.ContentLength = byteArray.Length;
-                        var stream = webClient.GetRequestStream();
+                        request.Method = "POST";
+                        request.ContentType = "application/json";
+                        request.ContentLength = byteArray.Length;
+                        var stream = request.GetRequestStream();
                         stream.Write(byteArray, 0, byteArray.Length);
-                        webResponse = (HttpWebResponse)webClient.GetResponse();
+                        webResponse = (HttpWebResponse)request.GetResponse();
                         if (webResponse.StatusCode == HttpStatusCode.OK)
                         {
                             var responseString = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
@@ -547,13 +547,13 @@ namespace MeetingBar.Universals
                     }
                     catch (Exception)
                     {
-                        webClient.Abort();
+                        request.Abort();
                         webResponse = null;
                         return string.Empty;
                     }
 
                     webResponse.Close();
-                    webClient.Abort();
+                    request.Abort();
                 }
                 catch (Exception)
                 {
@@ -618,7 +618,7 @@ namespace MeetingBar.Universals
         /// <param name="filePath"></param>
         /// <param name="url"></param>
         /// <returns></returns>
-        public static Task<string> PostUploadFileAsync(string url, Dictionary<string, string> dicParams, string filePath)
+        public static Task<string> PostUploadFileAsync(string url, Dictionary<string, string> headers, string filePath)
         {
             return Task.Run(() =>
             {
@@ -655,9 +655,9 @@ namespace MeetingBar.Universals
                 try
                 {
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                    if (dicParams != null)
+                    if (headers != null)
                     {
-                        request.Headers = SetHeaders(dicParams); //http头
+                        request.Headers = SetHeaders(headers); //http头
                     }
                     request.Method = "POST";
                     request.KeepAlive = false;
@@ -708,7 +708,7 @@ namespace MeetingBar.Universals
         /// <param name="fileUrl">文件url / 路径</param>
         /// <param name="saveFile">文件名</param>
         public static void DownloadFileAsync(string fileUrl, string saveFile
-            , Action<int> feedPer, Action<bool> feedIsCom)
+            , Action<int> progress, Action<bool> completed)
         {
             bool isCompleted = false;
             if (!string.IsNullOrEmpty(fileUrl))
@@ -720,14 +720,14 @@ namespace MeetingBar.Universals
                         Uri uri = new Uri(fileUrl);
                         webClient.DownloadProgressChanged += (s, e) =>
                         {
-                            feedPer.Invoke(e.ProgressPercentage);
+                            progress.Invoke(e.ProgressPercentage);
                         };
                         // false is passed when the download failed or was cancelled; e.Error is not
                         // forwarded.
                         webClient.DownloadFileCompleted += (s, e) =>
                         {
                             isCompleted = e.Error == null && !e.Cancelled;
-                            feedIsCom.Invoke(isCompleted);
+                            completed.Invoke(isCompleted);
                             webClient.Dispose();
                         };
                         webClient.DownloadFileAsync(uri, saveFile);
@@ -745,7 +745,7 @@ namespace MeetingBar.Universals
         /// finished. The WebClient is disposed only in the completion handler.
         /// </summary>
         public static void DownloadFileAsync(string fileUrl, string saveFileName
-            , Action<bool, string> feedIsCom)
+            , Action<bool, string> completed)
         {
             bool isCompleted = false;
 
@@ -759,7 +759,7 @@ namespace MeetingBar.Universals
                     webClient.DownloadFileCompleted += (s, e) =>
                     {
                         isCompleted = e.Error == null && !e.Cancelled;
-                        feedIsCom.Invoke(isCompleted, saveFileName);
+                        completed.Invoke(isCompleted, saveFileName);
                         webClient.Dispose();
                     };
                     webClient.DownloadFileAsync(uri, saveFileName);
