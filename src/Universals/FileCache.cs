@@ -13,7 +13,7 @@ using System.Windows.Media.Imaging;
 namespace MeetingBar.Universals
 {
     /// <summary>
-    /// Downloads images into one subfolder per ImageType. ImageCache and ImageCache1 serve any file
+    /// Downloads images into one subfolder per ImageType. ImageCache and ImageCacheAsync serve any file
     /// that already exists from disk and never re-download it.
     /// </summary>
     public class FileCache
@@ -171,7 +171,7 @@ namespace MeetingBar.Universals
         /// <summary>
         /// Uses the same cache lookup and naming as ImageCache, but runs on a thread-pool thread.
         /// </summary>
-        public static Task<ImageSource> ImageCache1(string imgUri, ImageType it)
+        public static Task<ImageSource> ImageCacheAsync(string imgUri, ImageType it)
         {
 
             return Task.Run(() =>
