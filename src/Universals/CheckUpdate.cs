@@ -15,12 +15,12 @@ namespace MeetingBar.Universals
         public static async void CheckUpdateInfo(Action<bool> needUpdate = null)
         {
             bool need = false;
-            string quitUrl = GlobalData.Host + "/api/app/version/new";
+            string versionUrl = GlobalData.Host + "/api/app/version/new";
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers["token"] = "";
             Dictionary<string, string> paramDic = new Dictionary<string, string>();
             paramDic["platform"] = "windows";
-            string response = await DataRequestAdapter.HttpGetDataAsync(quitUrl,headers,paramDic);
+            string response = await DataRequestAdapter.HttpGetDataAsync(versionUrl,headers,paramDic);
             try
             {
                 JToken tokenData = JToken.Parse(response);
@@ -62,9 +62,8 @@ namespace MeetingBar.Universals
 
                 needUpdate?.Invoke(need);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                e.ToString();
             }
         }
     }
