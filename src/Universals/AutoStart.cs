@@ -154,10 +154,8 @@ namespace MeetingBar.Universals
                 shortcut.Save();
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string strex = ex.Message;
-                strex = "";
             }
             return false;
         }

@@ -30,9 +30,7 @@ namespace MeetingBar.Universals
 
             // Level H restores about 30% damaged codewords, at the cost of a denser matrix.
             QrEncoder qrEncoder = new QrEncoder(ErrorCorrectionLevel.H);
-            QrCode qrCode = new QrCode();
-            string qrString = originalStr;
-            qrCode = qrEncoder.Encode(qrString);
+            QrCode qrCode = qrEncoder.Encode(originalStr);
             // size is pixels per module: a 25-module matrix at the default 30 gives a 750 × 750
             // image.
             using Bitmap bit = new Bitmap(qrCode.Matrix.Width * size, qrCode.Matrix.Height * size);

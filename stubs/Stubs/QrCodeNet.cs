@@ -26,11 +26,6 @@ namespace Gma.QrCodeNet.Encoding
 
     public class QrCode
     {
-        public QrCode()
-        {
-            Matrix = new BitMatrix(new bool[0, 0]);
-        }
-
         public QrCode(BitMatrix matrix)
         {
             Matrix = matrix;
@@ -51,7 +46,7 @@ namespace Gma.QrCodeNet.Encoding
         public QrCode Encode(string content)
         {
             using (var generator = new QRCodeGenerator())
-            using (QRCodeData data = generator.CreateQrCode(content, (QRCodeGenerator.ECCLevel)(int)level))
+            using (QRCodeData data = generator.CreateQrCode(content, (QRCodeGenerator.ECCLevel)level))
             {
                 // QRCoder adds a quiet zone of 4 modules on each side; QrCode.Net's matrix has none.
                 int n = data.ModuleMatrix.Count - 8;
