@@ -13,7 +13,7 @@ namespace MeetingBar.Universals
     public class AutoStart
     {
         // 程序快捷方式名字
-        private const string QuickName = "MeetingBar";
+        private const string ShortcutName = "MeetingBar";
 
         /// <summary>
         /// 设置开机自启动
@@ -23,7 +23,7 @@ namespace MeetingBar.Universals
         {
             if (isAuto)
             {
-                List<string> filesNow = GetQuickFromFolder(systemStartPath, appAllPath);
+                List<string> filesNow = GetShortcutsFromFolder(systemStartPath, appAllPath);
                 // With two or more matching shortcuts, the first one found is kept and the rest
                 // are deleted, so the app is launched only once at logon.
                 if (filesNow.Count >= 2)
@@ -37,12 +37,12 @@ namespace MeetingBar.Universals
                 {
                     // A shortcut is created only when none targets this executable. A shortcut
                     // under another name with the same target counts as present.
-                    CreateShortcut(systemStartPath, QuickName, appAllPath);
+                    CreateShortcut(systemStartPath, ShortcutName, appAllPath);
                 }
             }
             else
             {
-                List<string> filesNow = GetQuickFromFolder(systemStartPath, appAllPath);
+                List<string> filesNow = GetShortcutsFromFolder(systemStartPath, appAllPath);
                 if (filesNow.Count > 0)
                 {
                     // Disabling removes every shortcut that targets this executable, whatever its
@@ -61,28 +61,28 @@ namespace MeetingBar.Universals
         /// <param name="directory">查找的文件夹</param>
         /// <param name="targetPath">目标位置</param>
         /// <returns></returns>
-        private static List<string> GetQuickFromFolder(string directory, string targetPath)
+        private static List<string> GetShortcutsFromFolder(string directory, string targetPath)
         {
-            List<string> quickS = new List<string>();
-            quickS.Clear();
+            List<string> shortcuts = new List<string>();
+            shortcuts.Clear();
 
             string fileTargetPath = null;
             string[] files = Directory.GetFiles(directory, "*.lnk");
             if (files == null || files.Length < 1)
             {
-                return quickS;
+                return shortcuts;
             }
             for (int i = 0; i < files.Length; i++)
             {
-                fileTargetPath = GetAppPathFromQuick(files[i]);
+                fileTargetPath = GetShortcutTarget(files[i]);
                 // This is an exact, case-sensitive string comparison, so a stored target that
                 // differs only in letter case does not match.
                 if (fileTargetPath == targetPath)
                 {
-                    quickS.Add(files[i]);
+                    shortcuts.Add(files[i]);
                 }
             }
-            return quickS;
+            return shortcuts;
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace MeetingBar.Universals
         /// </summary>
         /// <param name="shortcutPath">快捷方式全路径</param>
         /// <returns></returns>
-        private static string GetAppPathFromQuick(string shortcutPath)
+        private static string GetShortcutTarget(string shortcutPath)
         {
             if (System.IO.File.Exists(shortcutPath))
             {
