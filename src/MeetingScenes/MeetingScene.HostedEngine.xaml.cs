@@ -51,7 +51,7 @@ namespace MeetingBar.MeetingScenes
 				MeetingSceneManager.Instance.m_IsChooseLocalPicOk = false;
 				MeetingSceneManager.Instance.m_IsTakePhotoOk = false;
 
-				MeetingSceneManager.Instance.RoomScenceID = 0;
+				MeetingSceneManager.Instance.RoomSceneID = 0;
 				MeetingSceneManager.Instance.State = TdState.None;
 				MeetingSceneManager.Instance.CloseTdWindowEvent += Close3dWindow;
 

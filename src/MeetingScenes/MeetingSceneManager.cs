@@ -65,7 +65,7 @@ namespace MeetingBar.MeetingScenes
 
 		internal Thread TdThread { get; set; }
 
-		internal int RoomScenceID { get; set; }
+		internal int RoomSceneID { get; set; }
 
 		internal nint TdWindowPtr { get; set; }
 
@@ -106,7 +106,7 @@ namespace MeetingBar.MeetingScenes
 		/// </summary>
 		public void StartMeetingSceneThread()
 		{
-			TdThread = new Thread(ThreadStart);
+			TdThread = new Thread(SceneThreadLoop);
 			TdThread.Start();
 		}
 
@@ -116,7 +116,7 @@ namespace MeetingBar.MeetingScenes
 		/// <summary>
 		/// 会议场景线程函数
 		/// </summary>
-		public unsafe void ThreadStart()
+		public unsafe void SceneThreadLoop()
 		{
 			//初始化
 			IntPtr pConfig = Marshal.StringToHGlobalAnsi(MeetingBar.Universals.Utility.RoamingDataDir);
@@ -358,8 +358,8 @@ namespace MeetingBar.MeetingScenes
 						break;
 					case (uint)EPacketProtocol.TD_SHOW_WORD_INTRODUCE:
 						{
-							nint yushu = (nint)e.ReadString();
-							string comm = Marshal.PtrToStringAnsi(yushu);
+							nint textPtr = (nint)e.ReadString();
+							string comm = Marshal.PtrToStringAnsi(textPtr);
 							Application.Current.Dispatcher.Invoke(() =>
 							{
 								GlobalData.SceneHintState = comm;
@@ -368,10 +368,10 @@ namespace MeetingBar.MeetingScenes
 						}
 						break;
 					case (uint)EPacketProtocol.TD_OPEN_PHOTO_DIALOG_EX:
-						SelectLocalImage114(e);
+						SelectLocalImageEx(e);
 						break;
 					case (uint)EPacketProtocol.TD_MERGE_CAMERA:
-						CameraImage115(e);
+						CameraImageEx(e);
 						break;
 					case (uint)EPacketProtocol.TD_GET_USER_NAME:
 						GetUserName(e);
@@ -388,8 +388,8 @@ namespace MeetingBar.MeetingScenes
 					MeetingSceneManager.Instance.EditImage = true;
 					int width = e.ReadInt32();
 					int height = e.ReadInt32();
-					nint yushu = (nint)e.ReadString();
-					string filename = Marshal.PtrToStringAnsi(yushu);
+					nint textPtr = (nint)e.ReadString();
+					string filename = Marshal.PtrToStringAnsi(textPtr);
 
 					Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
 					openFileDialog.Filter = "Image|*.jpg;*.png";
@@ -409,13 +409,13 @@ namespace MeetingBar.MeetingScenes
 				}
 			}
 
-			private unsafe void SelectLocalImage114(twMeeting3DEvent e)
+			private unsafe void SelectLocalImageEx(twMeeting3DEvent e)
 			{
 				if (!MeetingSceneManager.Instance.EditImage)
 				{
 					MeetingSceneManager.Instance.EditImage = true;
-					nint yushu = (nint)e.ReadString();
-					string filenamePara = Marshal.PtrToStringAnsi(yushu);
+					nint textPtr = (nint)e.ReadString();
+					string filenamePara = Marshal.PtrToStringAnsi(textPtr);
 
 					// Fields by index: 1 crop mode, 2 width, 3 height, 4 file name.
 					// "x:2:4:3:a.png" gives mode "2", 4×3, "a.png". On a missing or non-numeric
@@ -458,8 +458,8 @@ namespace MeetingBar.MeetingScenes
 			{
 				int width = e.ReadInt32();
 				int height = e.ReadInt32();
-				nint yushu = (nint)e.ReadString();
-				string filename = Marshal.PtrToStringAnsi(yushu);
+				nint textPtr = (nint)e.ReadString();
+				string filename = Marshal.PtrToStringAnsi(textPtr);
 
 				var preview = new CameraPreview(Path.Combine(MeetingBar.Universals.Utility.RoamingMediaDir, filename));
 				bool? dialogResult = preview.ShowDialog();
@@ -470,12 +470,12 @@ namespace MeetingBar.MeetingScenes
 				}
 			}
 
-			private unsafe void CameraImage115(twMeeting3DEvent e)
+			private unsafe void CameraImageEx(twMeeting3DEvent e)
 			{
-				nint yushu = (nint)e.ReadString();
-				string filenamePara = Marshal.PtrToStringAnsi(yushu);
+				nint textPtr = (nint)e.ReadString();
+				string filenamePara = Marshal.PtrToStringAnsi(textPtr);
 
-				// Same field layout and defaults as SelectLocalImage114.
+				// Same field layout and defaults as SelectLocalImageEx.
 				string[] paras = filenamePara.Split(':');
 				int width = 16;
 				int height = 9;
@@ -503,8 +503,8 @@ namespace MeetingBar.MeetingScenes
 
 			private unsafe void CameraPlugFlow(twMeeting3DEvent e)
 			{
-				nint yushu = (nint)e.ReadString();
-				string username = Marshal.PtrToStringAnsi(yushu);
+				nint textPtr = (nint)e.ReadString();
+				string username = Marshal.PtrToStringAnsi(textPtr);
 
 				var cameraSelection = new CameraSelection();
 				bool? dialogResult = cameraSelection.ShowDialog();
@@ -526,8 +526,8 @@ namespace MeetingBar.MeetingScenes
 
 			private unsafe void SaveSceneImage(twMeeting3DEvent e)
 			{
-				nint yushu = (nint)e.ReadString();
-				string imgSource = Marshal.PtrToStringAnsi(yushu);
+				nint textPtr = (nint)e.ReadString();
+				string imgSource = Marshal.PtrToStringAnsi(textPtr);
 				// BeginInvoke returns at once; the save runs later on the UI thread.
 				Application.Current.Dispatcher.BeginInvoke(
 				new Action(() =>
@@ -542,8 +542,8 @@ namespace MeetingBar.MeetingScenes
 				// the last one, and anything else is ignored.
 				if (MeetingBar.Universals.Utility.ScreenWidth > 1280)
 				{
-					nint yushu = (nint)e.ReadString();
-					string comm = Marshal.PtrToStringAnsi(yushu);
+					nint textPtr = (nint)e.ReadString();
+					string comm = Marshal.PtrToStringAnsi(textPtr);
 
 					Application.Current.Dispatcher.Invoke(
 					new Action(() =>
@@ -570,8 +570,8 @@ namespace MeetingBar.MeetingScenes
 
 			private unsafe void GetUserName(twMeeting3DEvent e)
 			{
-				nint yushu1 = (nint)e.ReadString();
-				string uuid = Marshal.PtrToStringAnsi(yushu1);
+				nint uuidPtr = (nint)e.ReadString();
+				string uuid = Marshal.PtrToStringAnsi(uuidPtr);
 				string realName = string.Empty;
 
 				// A name is sent only for the current user and only when it is not blank. The
@@ -583,9 +583,9 @@ namespace MeetingBar.MeetingScenes
 
 					if (!string.IsNullOrWhiteSpace(realName))
 					{
-						nint yushu2 = MeetingSceneManager.Instance.MarshalManagedToNative(realName);
-						MeetingSceneManager.Instance.m_3dInterface.SendUUIDName((sbyte*)yushu1, (sbyte*)yushu2);
-						Marshal.FreeHGlobal(yushu2);
+						nint namePtr = MeetingSceneManager.Instance.MarshalManagedToNative(realName);
+						MeetingSceneManager.Instance.m_3dInterface.SendUUIDName((sbyte*)uuidPtr, (sbyte*)namePtr);
+						Marshal.FreeHGlobal(namePtr);
 					}
 				}
 			}
