@@ -17,13 +17,13 @@ namespace MeetingBar.MeetingScenes
         private bool isMovingX = false;
         private bool isMovingY = false;
         private Point pt;
-        private Point pt1;
-        private Point pt2;
+        private Point dragStart;
+        private Point startOffset;
 
         string originImage;
         string saveImage;
 
-        string flag;
+        string cropMode;
 
         public ImagePreviewCanClip()
         {
@@ -34,12 +34,12 @@ namespace MeetingBar.MeetingScenes
         /// </summary>
         /// <param name="imgSource">原始图片路径</param>
         /// <param name="imgSave">保存缩略图片路径</param>
-        public ImagePreviewCanClip(string imgSource, string imgSave,string flag=null)
+        public ImagePreviewCanClip(string imgSource, string imgSave,string cropMode=null)
         {
             InitializeComponent();
             originImage = imgSource;
             saveImage = imgSave;
-            this.flag = flag;
+            this.cropMode = cropMode;
 
             this.Loaded += ImagePreviewCanClip_Loaded;
         }
@@ -53,9 +53,9 @@ namespace MeetingBar.MeetingScenes
             double imageWidth = im.Width;
             double imageHeight = im.Height;
             im.Dispose();
-            // Only a flag of "2" sizes the image for cropping and enables dragging; any other flag
+            // Only a crop mode of "2" sizes the image for cropping and enables dragging; any other mode
             // leaves the image at its natural layout, not movable.
-            if (flag == "2")
+            if (cropMode == "2")
             {
                 // 设置图片大小
                 if (imageWidth >= 1920 && imageWidth > imageHeight)
@@ -133,7 +133,7 @@ namespace MeetingBar.MeetingScenes
                     // The new offset is the offset at mouse-down plus the pointer's travel since
                     // then. It is clamped so the frame never shows past the image's edges: with a
                     // 3840-wide image, X stays between -1920 and 0.
-                    imgTrans.X = pt2.X - (pt1.X - pt.X);
+                    imgTrans.X = startOffset.X - (dragStart.X - pt.X);
                     if (imgTrans.X > 0)
                     {
                         imgTrans.X = 0;
@@ -145,7 +145,7 @@ namespace MeetingBar.MeetingScenes
                 }
                 if (isMovingY == true)
                 {
-                    imgTrans.Y = pt2.Y - (pt1.Y - pt.Y);
+                    imgTrans.Y = startOffset.Y - (dragStart.Y - pt.Y);
                     if (imgTrans.Y > 0)
                     {
                         imgTrans.Y = 0;
@@ -163,9 +163,9 @@ namespace MeetingBar.MeetingScenes
             // Records where the drag started and the image's offset at that moment; the move
             // handler works relative to both.
             isMoving = true;
-            pt1 = e.GetPosition(canvasImg);
-            pt2.X = imgTrans.X;
-            pt2.Y = imgTrans.Y;
+            dragStart = e.GetPosition(canvasImg);
+            startOffset.X = imgTrans.X;
+            startOffset.Y = imgTrans.Y;
         }
 
         private void CanvasImg_MouseUp(object sender, MouseButtonEventArgs e)

@@ -28,7 +28,7 @@ namespace MeetingBar.MeetingScenes
         internal TdWindowType WindowType { get; set; }
 
 
-        private bool isSceneRunnig = false;
+        private bool isSceneRunning = false;
 
         private bool IsRevolve { get; set;}
 
@@ -117,7 +117,7 @@ namespace MeetingBar.MeetingScenes
             }
             if (SceneManager.State == TdState.Running)
             {
-                isSceneRunnig = true;
+                isSceneRunning = true;
             }
         }
         #endregion
