@@ -42,12 +42,12 @@ namespace MeetingBar.Tests
         [Fact]
         public void IndexLetterFromPinyinOrLatinElseHash()
         {
-            Assert.Equal("Z", ContactsViewModel.GetFirstLetter1("张三"));
-            Assert.Equal("L", ContactsViewModel.GetFirstLetter1("李"));
-            Assert.Equal("A", ContactsViewModel.GetFirstLetter1("alice"));
-            Assert.Equal("#", ContactsViewModel.GetFirstLetter1("1abc"));
-            Assert.Equal("#", ContactsViewModel.GetFirstLetter1(""));
-            Assert.Equal("#", ContactsViewModel.GetFirstLetter1(null));
+            Assert.Equal("Z", ContactsViewModel.GetFirstLetterByPinyin("张三"));
+            Assert.Equal("L", ContactsViewModel.GetFirstLetterByPinyin("李"));
+            Assert.Equal("A", ContactsViewModel.GetFirstLetterByPinyin("alice"));
+            Assert.Equal("#", ContactsViewModel.GetFirstLetterByPinyin("1abc"));
+            Assert.Equal("#", ContactsViewModel.GetFirstLetterByPinyin(""));
+            Assert.Equal("#", ContactsViewModel.GetFirstLetterByPinyin(null));
         }
 
         [Fact]

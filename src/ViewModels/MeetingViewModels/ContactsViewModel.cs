@@ -99,7 +99,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
         /// 获取通讯录和联系人详情
         /// </summary>
         /// <param name="act"></param>
-        public async void GetContactsDetailAsync1(Action<int> act = null)
+        public async void GetContactsDetailFromServerAsync(Action<int> act = null)
         {
             // The cache is filled only by the first successful load. Once it has any entry, later
             // calls never go back to the server; they just re-sort what is cached. act receives
@@ -141,7 +141,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                 
                                 // GroupTags collects each distinct tag once, in the order contacts
                                 // arrive, not sorted.
-                                cd.GroupTag = GetFirstLetter1(cd.NickName);
+                                cd.GroupTag = GetFirstLetterByPinyin(cd.NickName);
                                 if (!GroupTags.Contains(cd.GroupTag))
                                 {
                                     GroupTags.Add(cd.GroupTag);
@@ -218,7 +218,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                 if(!string.IsNullOrEmpty(ci.NickName) && ci.NickName != cd.NickName)
                                 {
                                     cd.NickName = ci.NickName;
-                                    string gtag = GetFirstLetter1(ci.NickName);
+                                    string gtag = GetFirstLetterByPinyin(ci.NickName);
                                     cd.GroupTag = gtag;
                                     cid.UpdateNickName(cd.ID, ci.NickName, gtag);
                                 }
@@ -261,7 +261,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                     cd.NickName = ci.NickName;
                                 }
                                 
-                                cd.GroupTag = GetFirstLetter1(cd.NickName);
+                                cd.GroupTag = GetFirstLetterByPinyin(cd.NickName);
                                 if (!GroupTags.Contains(cd.GroupTag))
                                 {
                                     GroupTags.Add(cd.GroupTag);
@@ -307,7 +307,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
         /// the cache already holds contacts, the cache is used instead of the local database, and
         /// only IDs the cache lacks are fetched.
         /// </summary>
-        public async void GetContactsDetailAsync2(Action<int> act = null, bool isUpdate = true)
+        public async void RefreshContactsDetailAsync(Action<int> act = null, bool isUpdate = true)
         {
             if (isUpdate)
             {
@@ -334,7 +334,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                     if (!string.IsNullOrEmpty(ci.NickName) && ci.NickName != cd.NickName)
                                     {
                                         cd.NickName = ci.NickName;
-                                        string gtag = GetFirstLetter1(ci.NickName);
+                                        string gtag = GetFirstLetterByPinyin(ci.NickName);
                                         cd.GroupTag = gtag;
                                         cid.UpdateNickName(cd.ID, ci.NickName, gtag);
                                     }
@@ -394,7 +394,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
                                     cd.NickName = ci.NickName;
                                 }
 
-                                cd.GroupTag = GetFirstLetter1(cd.NickName);
+                                cd.GroupTag = GetFirstLetterByPinyin(cd.NickName);
                                 if (!GroupTags.Contains(cd.GroupTag))
                                 {
                                     GroupTags.Add(cd.GroupTag);
@@ -476,7 +476,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
             // returns whatever GroupTag cd already carried.
             if (ContactDetails != null)
             {
-                cd.GroupTag = GetFirstLetter1(cd.NickName);
+                cd.GroupTag = GetFirstLetterByPinyin(cd.NickName);
                 // The contact is appended at the end, not at its sorted place, and GroupTags is
                 // not updated.
                 ContactDetails.Add(cd);
@@ -593,7 +593,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
             }
         }
 
-        public async void GetAllGroupInfoAsync1(Action<int> act = null,bool isUpdate = true)
+        public async void RefreshAllGroupInfoAsync(Action<int> act = null,bool isUpdate = true)
         {
             if (isUpdate)
             {
@@ -758,7 +758,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
             }
         }
 
-        public async void GetGroupDetailsAsync1(Action<int> act = null)
+        public async void GetGroupDetailsFromCacheAsync(Action<int> act = null)
         {
             // Members come from the contact cache first, and only the IDs it lacks are requested.
             MemberDetails = new List<ContactDetail>();
@@ -965,7 +965,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
             }
         }
 
-        public static string GetFirstLetter1(string str)
+        public static string GetFirstLetterByPinyin(string str)
         {
             // Names starting with a Latin letter or a Chinese character the converter knows get an
             // upper-case letter; everything else gets "#". Null or empty input also gives "#".

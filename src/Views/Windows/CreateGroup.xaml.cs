@@ -83,7 +83,7 @@ namespace MeetingBar.Views.Windows
                 HeadImg = GlobalData.UserDetailInfo.headImg,
             });
             // 获取群组信息
-            cvm.GetGroupDetailsAsync1(count =>
+            cvm.GetGroupDetailsFromCacheAsync(count =>
             {
                 if (count > 0)
                 {

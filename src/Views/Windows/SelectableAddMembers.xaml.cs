@@ -131,7 +131,7 @@ namespace MeetingBar.Views.Windows
             /******  群或组 *******/
 
             //注：群数据模型中的号码属性有别于个人的，也许在服上以后要改成一致
-            cvm.GetGroupDetailsAsync1((count) =>
+            cvm.GetGroupDetailsFromCacheAsync((count) =>
             {
                 // When no groups come back, the tree gets no ItemsSource and the company group is
                 // not added.

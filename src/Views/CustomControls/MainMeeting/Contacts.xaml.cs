@@ -38,14 +38,14 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
 
             this.DataContext = cvm;
             // The first load passes true so data is fetched regardless of the stored version.
-            cvm.GetContactsDetailAsync2((count) =>
+            cvm.RefreshContactsDetailAsync((count) =>
             {
                 // The expander headers bind to their own Uid, so Uid carries the count shown in
                 // the header.
                 expContacts.Uid = count.ToString();
                 GetCompanyGroup();
             }, true);
-            cvm.GetAllGroupInfoAsync1((count) =>
+            cvm.RefreshAllGroupInfoAsync((count) =>
             {
                 expGroup.Uid = count.ToString();
                 borderGroupHint.Visibility = Visibility.Collapsed;
@@ -72,7 +72,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                     isLoadNewContact = true;
                     GlobalData.ContentVersionInfo.ContactVersion = v.ContactVersion;
                 }
-                cvm.GetContactsDetailAsync2((count) =>
+                cvm.RefreshContactsDetailAsync((count) =>
                 {
                     expContacts.Uid = count.ToString();
                 }, isLoadNewContact);
@@ -83,7 +83,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                     isLoadNewGroup = true;
                     GlobalData.ContentVersionInfo.GroupVersion = v.GroupVersion;
                 }
-                cvm.GetAllGroupInfoAsync1((count) =>
+                cvm.RefreshAllGroupInfoAsync((count) =>
                 {
                     borderGroupHint.Visibility = Visibility.Collapsed;
                     // This runs after the group load, so the company-adjusted count (groups + 1)
@@ -224,7 +224,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                                 ccvm.ContactDetailInfo.NickName = e.NewName;
 
                                 //更新本地数据库的联系人信息
-                                string newTag = ContactsViewModel.GetFirstLetter1(e.NewName);
+                                string newTag = ContactsViewModel.GetFirstLetterByPinyin(e.NewName);
                                 ccvm.UpdateContactFromDb(ccvm.ContactDetailInfo.ID, e.NewName, newTag);
 
                                 ContactDetail cd1 = cvm.ContactDetails.Where(c => c.ID.Equals(ccvm.ContactDetailInfo.ID)).FirstOrDefault();
