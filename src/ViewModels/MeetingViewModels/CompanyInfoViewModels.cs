@@ -118,7 +118,7 @@ namespace MeetingBar.ViewModels.MeetingViewModels
         /// This is a plain field, so assigning it raises no property change.
         /// </summary>
         public List<CompanyGroupInfo> CompanyGroupInfos;
-        public async void GetConpanyGroupMemberAsync(string id, Action<bool> act = null)
+        public async void GetCompanyGroupMemberAsync(string id, Action<bool> act = null)
         {
             string membersUrl = GlobalData.Host + "/api/companyGroupMember/list";
             CompanyGroupInfos = await DataRequestAdapter.HttpGetDataAsync<List<CompanyGroupInfo>>(membersUrl,
@@ -317,8 +317,8 @@ namespace MeetingBar.ViewModels.MeetingViewModels
 
         public async void AdministratorTransferAsync(string id, string member, Action<bool> act = null)
         {
-            string transferlUrl = GlobalData.Host + "/api/v2/companyGroup/transfer";
-            string response = await DataRequestAdapter.HttpPostRequestDataAsync(transferlUrl, new Dictionary<string, string>
+            string transferUrl = GlobalData.Host + "/api/v2/companyGroup/transfer";
+            string response = await DataRequestAdapter.HttpPostRequestDataAsync(transferUrl, new Dictionary<string, string>
             {
                 { "token", GlobalData.Account.token},
             }, new { companyGroupId = id, memberId = member });

@@ -44,7 +44,7 @@ namespace MeetingBar.Views.Windows
             {
                 txtCompanyName.Text = ci.CompanyName;
                 company = ci;
-                civm.GetConpanyGroupMemberAsync(ci.ID, (ok) =>
+                civm.GetCompanyGroupMemberAsync(ci.ID, (ok) =>
                 {
                     // A failed or empty member load leaves the list and the Transfer arrow as they
                     // are.

@@ -62,7 +62,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                 companyID = ci.ID;
                 txtCompanyName.Text = ci.CompanyName;
 
-                civm.GetConpanyGroupMemberAsync(ci.ID, ok =>
+                civm.GetCompanyGroupMemberAsync(ci.ID, ok =>
                 {
                     if (ok)
                     {
