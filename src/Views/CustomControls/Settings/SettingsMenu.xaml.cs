@@ -31,17 +31,17 @@ namespace MeetingBar.Views.CustomControls.Settings
         {
             civm = CompanyInfoViewModel.Instance;
             // Runs on every Loaded, so the page is chosen again each time the menu loads.
-            GetGetCompanyGroup();
+            GetCompanyGroup();
 
             civm.QuitCompanyGroup += Civm_QuitCompanyGroup;
         }
 
-        private void Civm_QuitCompanyGroup(object n1, string n2)
+        private void Civm_QuitCompanyGroup(object sender, string flag)
         {
             // Cleared on any quit. Only a quit other than "group" hides Rooms and moves to
             // activation.
             GlobalData.UserDetailInfo.companyGroupId="";
-            if (n2 != "group") //离开会议组，个人号进入
+            if (flag != "group") //离开会议组，个人号进入
             {
                 rbRooms.Visibility = Visibility.Hidden;
                 rbActive.IsChecked = true;
@@ -52,7 +52,7 @@ namespace MeetingBar.Views.CustomControls.Settings
 
 
         //获取该账号详细信息
-        public void GetGetCompanyGroup() 
+        public void GetCompanyGroup() 
         { 
             // Cleared before the async call, and again in the callback so a page opened from the
             // menu meanwhile is replaced, not stacked under the new one.
