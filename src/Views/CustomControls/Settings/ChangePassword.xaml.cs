@@ -34,7 +34,7 @@ namespace MeetingBar.Views.CustomControls.Settings
         {
             // Leading and trailing spaces are dropped before both validation and sending. While the
             // password is shown, the plain box holds the edits.
-            var pwd = (this.txtPwdShow1.Visibility == Visibility.Visible ? this.txtPwdShow1.Text : this.txtPwd1.Password).Trim();
+            var pwd = (this.txtPwdShow.Visibility == Visibility.Visible ? this.txtPwdShow.Text : this.txtPwd.Password).Trim();
             if (VerifyPwd(pwd))
             {
                 avm.ResetPwd(this.txtVerificationCode.Text.Trim(), pwd,(ok) =>
@@ -96,31 +96,31 @@ namespace MeetingBar.Views.CustomControls.Settings
 
 
         //显示密码
-        private void CheckBox1_Checked(object sender, RoutedEventArgs e)
+        private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            txtPwd1.Visibility = Visibility.Hidden;
-            txtPwdShow1.Visibility = Visibility.Visible;
+            txtPwd.Visibility = Visibility.Hidden;
+            txtPwdShow.Visibility = Visibility.Visible;
             // Copies the text so the plain box shows the current password.
-            txtPwdShow1.Text = txtPwd1.Password;
+            txtPwdShow.Text = txtPwd.Password;
         }
         //密码不可见
-        private void CheckBox1_Unchecked(object sender, RoutedEventArgs e)
+        private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-            txtPwd1.Visibility = Visibility.Visible;
-            txtPwdShow1.Visibility = Visibility.Hidden;
+            txtPwd.Visibility = Visibility.Visible;
+            txtPwdShow.Visibility = Visibility.Hidden;
             // Copies back so edits made while the password was visible are kept.
-            txtPwd1.Password = txtPwdShow1.Text;
+            txtPwd.Password = txtPwdShow.Text;
         }
-        private void txtPwd1_PasswordChanged(object sender, RoutedEventArgs e)
+        private void txtPwd_PasswordChanged(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrEmpty(this.txtPwd1.Password))
+            if (string.IsNullOrEmpty(this.txtPwd.Password))
             {
                 // An empty box gets the resource background back; any text clears it.
-                this.txtPwd1.SetResourceReference(BackgroundProperty, "visualText");
+                this.txtPwd.SetResourceReference(BackgroundProperty, "visualText");
             }
             else
             {
-                this.txtPwd1.Background = null;
+                this.txtPwd.Background = null;
             }
         }
 
