@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Unified = MeetingBar.Universals.GlobalData;
 namespace MeetingBar.Views.CustomControls.MainMeeting
 {
     /// <summary>
@@ -85,7 +84,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                 amvm.MeetingDetailInfos.CollectionChanged += MeetingDetailInfos_CollectionChanged;
             },false);
             //需要读取剪贴板名片
-            if (Unified.IsAcceptingInvitation)
+            if (GlobalData.IsAcceptingInvitation)
             {
                 InvitationShow();
             }
@@ -164,7 +163,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                                                     // A non-public meeting ("0") is refused when the
                                                     // current user is not among its participants. Only a
                                                     // floating message is shown.
-                                                    if (amvm.InvitationDetail.Participants.FindAll(p => p.MemberID.Equals(Unified.UserDetailInfo.id)).Count == 0)
+                                                    if (amvm.InvitationDetail.Participants.FindAll(p => p.MemberID.Equals(GlobalData.UserDetailInfo.id)).Count == 0)
                                                     {
                                                         FloatingInfo fi = new FloatingInfo(this.FindResource("ResNotParticipant").ToString());
                                                         fi.Show();
@@ -196,7 +195,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                                         // Runs as soon as the request is sent, not when it
                                         // returns, so the next tick does not ask for the same id
                                         // again.
-                                        Unified.IsAcceptingInvitation = false;
+                                        GlobalData.IsAcceptingInvitation = false;
                                         System.Windows.Clipboard.Clear();
                                     }
 
@@ -278,7 +277,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                     });
 
                     // The flag is reset only when an id was found.
-                    Unified.IsAcceptingInvitation = false;
+                    GlobalData.IsAcceptingInvitation = false;
                 }
 
 
@@ -332,7 +331,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         /// </summary>
         public void SetCreateBtnWidth()
         {
-            if (Unified.LanguageCode == "2")
+            if (GlobalData.LanguageCode == "2")
             {
                 btnCreateMeeting.Width = 120;
             }
@@ -349,7 +348,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         {
             // The global meeting cache is emptied before the reload and stays empty until the
             // reload returns.
-            Unified.AllMeetingInfo.Clear();
+            GlobalData.AllMeetingInfo.Clear();
             if (amvm!=null)
             {
                 amvm.GetAllMeetingInfoAsync(ShowMeetingHint, true);
@@ -525,9 +524,9 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                             // meeting. SetContactView below then moves the selection to the
                             // neighbour of the deleted one.
                             amvm.MeetingDetailInfos.Remove(amvm.MeetingDetailInfos.FirstOrDefault(md => md.ID.Equals(mi.Uid)));
-                            if (Unified.AllMeetingInfo.Keys.Contains(mi.Uid))
+                            if (GlobalData.AllMeetingInfo.Keys.Contains(mi.Uid))
                             {
-                                Unified.AllMeetingInfo.Remove(mi.Uid);
+                                GlobalData.AllMeetingInfo.Remove(mi.Uid);
                             }
                             if (amvm.MeetingDetailInfos != null && amvm.MeetingDetailInfos.Count == 0)
                             {
@@ -560,9 +559,9 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             MeetingItem mi = sender as MeetingItem;
             string objectID = mi.Uid;
             // The complaint type is sent as the enum member's name.
-            string complaintType = $"{Unified.ComplaintType.meeting}";
-            string memberID = Unified.UserDetailInfo.id;
-            Unified.Complaint(objectID, complaintType, memberID);
+            string complaintType = $"{GlobalData.ComplaintType.meeting}";
+            string memberID = GlobalData.UserDetailInfo.id;
+            GlobalData.Complaint(objectID, complaintType, memberID);
         }
     }
 
