@@ -113,7 +113,7 @@ namespace MeetingBar.Views.Windows
             {
                 rbContacts.IsChecked = true;
                 ViewContacts();
-                MeetingContact.ViweAddCustomizationMember();
+                MeetingContact.ViewAddCustomizationMember();
             };
 
             InitializeMeeting();

@@ -150,8 +150,8 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                                 {
                                     // A meeting already in the list is ignored and the clipboard
                                     // is left alone, so the same text matches again on each tick.
-                                    var mdettail = amvm.MeetingDetailInfos.FirstOrDefault(m => m.ID.Equals(id));
-                                    if (mdettail == null)
+                                    var listedMeeting = amvm.MeetingDetailInfos.FirstOrDefault(m => m.ID.Equals(id));
+                                    if (listedMeeting == null)
                                     {
                                         amvm.GetInvitationDetailAsync(id, ok =>
                                         {
@@ -409,7 +409,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             var mditem = amvm.MeetingDetailInfos.FirstOrDefault(m => m.ID.Equals(mi.Uid)); //点击的会议详情
             if (mditem!=null)
             {
-                // Remembered so that SetContactView can pick a neighbour after a deletion.
+                // Remembered so that SetMeetingView can pick a neighbour after a deletion.
                 meetingIndex = lvMeetings.SelectedIndex;
                 ItemSelectStyle(mditem);
             }
@@ -447,7 +447,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         /// <summary>
         /// 设置播放响应那个页面
         /// </summary>
-        public void SetContactView()
+        public void SetMeetingView()
         {
             // With no meetings left, nothing is done here and the detail area keeps its current
             // content.
@@ -521,7 +521,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                         try
                         {
                             // Removing raises CollectionChanged, whose handler reselects the first
-                            // meeting. SetContactView below then moves the selection to the
+                            // meeting. SetMeetingView below then moves the selection to the
                             // neighbour of the deleted one.
                             amvm.MeetingDetailInfos.Remove(amvm.MeetingDetailInfos.FirstOrDefault(md => md.ID.Equals(mi.Uid)));
                             if (GlobalData.AllMeetingInfo.Keys.Contains(mi.Uid))
@@ -538,7 +538,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                             {
                                 gridHint.Visibility = Visibility.Hidden;
                             }
-                            SetContactView();
+                            SetMeetingView();
                         }
                         catch
                         {

@@ -106,9 +106,9 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
 
                         // Every member ID, including the administrator's, is sent, and the
                         // administrator's ID is also passed on its own.
-                        var noAdmins = civm.CompanyGroupInfos?.Select(c => c.memberId).ToList();
+                        var memberIds = civm.CompanyGroupInfos?.Select(c => c.memberId).ToList();
                         var adminID = civm.CompanyGroupInfos?.FirstOrDefault(c => c.isSuper.Equals("1")).memberId;
-                        civm.GetMemberDetailsAsync(noAdmins, adminID, (Action<bool>)(okay =>
+                        civm.GetMemberDetailsAsync(memberIds, adminID, (Action<bool>)(okay =>
                         {
                             // The placeholders are added again after details load. AddDelete skips
                             // any entry already present, so running it both here and in the

@@ -568,7 +568,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         /// <summary>
         /// 搜索界面点击“客户支持群”
         /// </summary>
-        public void ViweAddCustomizationMember()
+        public void ViewAddCustomizationMember()
         {
             // Opens the group section and marks the company entry, as a click on it would.
             expContacts.IsExpanded = false;

@@ -146,7 +146,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             }
             else
             {
-                VerifyTextLength();
+                ChangeRoomName();
             }
         }
 
@@ -154,7 +154,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         /// Same 60-byte UTF-16 limit as the profile fields. The control's Uid is sent as the room
         /// key, along with the trimmed name.
         /// </summary>
-        private void VerifyTextLength()
+        private void ChangeRoomName()
         {
             borderRoomName.Visibility = Visibility.Hidden;
             var roomByte = Encoding.Unicode.GetBytes(txtEditRoomName.Text.Trim());
@@ -190,7 +190,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         {
             if (e.Key == Key.Enter && isEdit)
             {
-                VerifyTextLength();
+                ChangeRoomName();
             }
         }
     }
