@@ -53,11 +53,11 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             }
 
             //display logo
-            civm.GetCompanyInfoAsync(GlobalData.UserDetailInfo.companyGroupId, (Action<CompanyInfo>)(ci =>
+            civm.GetCompanyInfoAsync(GlobalData.UserDetailInfo.companyGroupId, ci =>
             {
                 if (ci != null && !string.IsNullOrEmpty(ci.LogoImage))
                 {
-                    imgLogo.Source = (ImageSource)FileCache.ImageCache(ci.LogoImage, FileCache.ImageType.Logo);
+                    imgLogo.Source = FileCache.ImageCache(ci.LogoImage, FileCache.ImageType.Logo);
                 }
                 companyID = ci.ID;
                 txtCompanyName.Text = ci.CompanyName;
@@ -108,7 +108,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                         // administrator's ID is also passed on its own.
                         var memberIds = civm.CompanyGroupInfos?.Select(c => c.memberId).ToList();
                         var adminID = civm.CompanyGroupInfos?.FirstOrDefault(c => c.isSuper.Equals("1")).memberId;
-                        civm.GetMemberDetailsAsync(memberIds, adminID, (Action<bool>)(okay =>
+                        civm.GetMemberDetailsAsync(memberIds, adminID, okay =>
                         {
                             // The placeholders are added again after details load. AddDelete skips
                             // any entry already present, so running it both here and in the
@@ -117,10 +117,10 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                             {
                                 AddDelete();
                             }
-                        }));
+                        });
                     }
                 });
-            }));
+            });
         }
 
         /// <summary>
@@ -223,13 +223,13 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
 
             if (openFileDialog.ShowDialog() == true)
             {
-                UploadDownload.UploadFileAsync(openFileDialog.FileName, ModeType.logo, (Action<FileDetail>)(file =>
+                UploadDownload.UploadFileAsync(openFileDialog.FileName, ModeType.logo, file =>
                 {
                     imgLogo.Source = FileCache.ImageCache(file.FilePath, FileCache.ImageType.MeetingContents);
                     // The uploaded path is stored on the view model and also sent through SetLogo.
                     civm.LogoFile = file.FilePath;
                     civm.SetLogo(file.FilePath);
-                }));
+                });
             }
         }
 
