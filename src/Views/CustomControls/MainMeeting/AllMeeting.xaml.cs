@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Unified = MeetingBar.Universals.GlobalData;
 namespace MeetingBar.Views.CustomControls.MainMeeting
 {
     /// <summary>
@@ -85,7 +84,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                 amvm.MeetingDetailInfos.CollectionChanged += MeetingDetailInfos_CollectionChanged;
             },false);
             //需要读取剪贴板名片
-            if (Unified.IsAcceptingInvitation)
+            if (GlobalData.IsAcceptingInvitation)
             {
                 InvitationShow();
             }
@@ -151,8 +150,8 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                                 {
                                     // A meeting already in the list is ignored and the clipboard
                                     // is left alone, so the same text matches again on each tick.
-                                    var mdettail = amvm.MeetingDetailInfos.FirstOrDefault(m => m.ID.Equals(id));
-                                    if (mdettail == null)
+                                    var listedMeeting = amvm.MeetingDetailInfos.FirstOrDefault(m => m.ID.Equals(id));
+                                    if (listedMeeting == null)
                                     {
                                         amvm.GetInvitationDetailAsync(id, ok =>
                                         {
@@ -164,7 +163,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                                                     // A non-public meeting ("0") is refused when the
                                                     // current user is not among its participants. Only a
                                                     // floating message is shown.
-                                                    if (amvm.InvitationDetail.Participants.FindAll(p => p.MemberID.Equals(Unified.UserDetailInfo.id)).Count == 0)
+                                                    if (amvm.InvitationDetail.Participants.FindAll(p => p.MemberID.Equals(GlobalData.UserDetailInfo.id)).Count == 0)
                                                     {
                                                         FloatingInfo fi = new FloatingInfo(this.FindResource("ResNotParticipant").ToString());
                                                         fi.Show();
@@ -196,7 +195,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                                         // Runs as soon as the request is sent, not when it
                                         // returns, so the next tick does not ask for the same id
                                         // again.
-                                        Unified.IsAcceptingInvitation = false;
+                                        GlobalData.IsAcceptingInvitation = false;
                                         System.Windows.Clipboard.Clear();
                                     }
 
@@ -278,7 +277,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                     });
 
                     // The flag is reset only when an id was found.
-                    Unified.IsAcceptingInvitation = false;
+                    GlobalData.IsAcceptingInvitation = false;
                 }
 
 
@@ -332,7 +331,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         /// </summary>
         public void SetCreateBtnWidth()
         {
-            if (Unified.LanguageCode == "2")
+            if (GlobalData.LanguageCode == "2")
             {
                 btnCreateMeeting.Width = 120;
             }
@@ -349,7 +348,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         {
             // The global meeting cache is emptied before the reload and stays empty until the
             // reload returns.
-            Unified.AllMeetingInfo.Clear();
+            GlobalData.AllMeetingInfo.Clear();
             if (amvm!=null)
             {
                 amvm.GetAllMeetingInfoAsync(ShowMeetingHint, true);
@@ -410,7 +409,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             var mditem = amvm.MeetingDetailInfos.FirstOrDefault(m => m.ID.Equals(mi.Uid)); //点击的会议详情
             if (mditem!=null)
             {
-                // Remembered so that SetContactView can pick a neighbour after a deletion.
+                // Remembered so that SetMeetingView can pick a neighbour after a deletion.
                 meetingIndex = lvMeetings.SelectedIndex;
                 ItemSelectStyle(mditem);
             }
@@ -448,7 +447,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
         /// <summary>
         /// 设置播放响应那个页面
         /// </summary>
-        public void SetContactView()
+        public void SetMeetingView()
         {
             // With no meetings left, nothing is done here and the detail area keeps its current
             // content.
@@ -522,12 +521,12 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                         try
                         {
                             // Removing raises CollectionChanged, whose handler reselects the first
-                            // meeting. SetContactView below then moves the selection to the
+                            // meeting. SetMeetingView below then moves the selection to the
                             // neighbour of the deleted one.
                             amvm.MeetingDetailInfos.Remove(amvm.MeetingDetailInfos.FirstOrDefault(md => md.ID.Equals(mi.Uid)));
-                            if (Unified.AllMeetingInfo.Keys.Contains(mi.Uid))
+                            if (GlobalData.AllMeetingInfo.Keys.Contains(mi.Uid))
                             {
-                                Unified.AllMeetingInfo.Remove(mi.Uid);
+                                GlobalData.AllMeetingInfo.Remove(mi.Uid);
                             }
                             if (amvm.MeetingDetailInfos != null && amvm.MeetingDetailInfos.Count == 0)
                             {
@@ -539,7 +538,7 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
                             {
                                 gridHint.Visibility = Visibility.Hidden;
                             }
-                            SetContactView();
+                            SetMeetingView();
                         }
                         catch
                         {
@@ -560,9 +559,9 @@ namespace MeetingBar.Views.CustomControls.MainMeeting
             MeetingItem mi = sender as MeetingItem;
             string objectID = mi.Uid;
             // The complaint type is sent as the enum member's name.
-            string complaintType = $"{Unified.ComplaintType.meeting}";
-            string memberID = Unified.UserDetailInfo.id;
-            Unified.Complaint(objectID, complaintType, memberID);
+            string complaintType = $"{GlobalData.ComplaintType.meeting}";
+            string memberID = GlobalData.UserDetailInfo.id;
+            GlobalData.Complaint(objectID, complaintType, memberID);
         }
     }
 
