@@ -43,7 +43,7 @@ namespace MeetingBar.Views.Windows
         {
             // A closed window stays subscribed to Relogin; this keeps it from answering, so only
             // the current window opens the login window.
-            relogin = false;
+            canRelogin = false;
             if (!GlobalData.IsLoginOut)
             {
                 ChromiumBrowser.Instance.Dispose();
@@ -69,24 +69,24 @@ namespace MeetingBar.Views.Windows
             InitializeData();
         }
 
-        private bool relogin = true;
-        private Login reLogin = null;
+        private bool canRelogin = true;
+        private Login reloginWindow = null;
         private void InitializeData()
         {
-            // relogin and reLogin make the handler act once even when Relogin is raised
+            // canRelogin and reloginWindow make the handler act once even when Relogin is raised
             // repeatedly. AutoLogin "0" keeps the new Login from signing in automatically.
             // IsLoginOut must be set before Close so MainMeeting_Closed keeps the process alive.
             DataRequestAdapter.Relogin += (n1, n2) =>
             {
-                if (relogin && reLogin == null)
+                if (canRelogin && reloginWindow == null)
                 {
                     GlobalData.AutoLogin = "0";//禁止自动登录
                     GlobalData.IsLoginOut = true;
-                    reLogin = new Login();
-                    reLogin.Show();
+                    reloginWindow = new Login();
+                    reloginWindow.Show();
                     this.Close();
-                    var result = InfoBox.Show(TryFindResource("ResClientLoggedOut").ToString(), TryFindResource("ResNeedRelogin").ToString(), MessageBoxButton.OK);
-                    relogin = false;
+                    InfoBox.Show(TryFindResource("ResClientLoggedOut").ToString(), TryFindResource("ResNeedRelogin").ToString(), MessageBoxButton.OK);
+                    canRelogin = false;
                 }
             };
 
