@@ -28,7 +28,7 @@ namespace MeetingBar.Views.Windows
         // 联系人集合
         List<MemberItem> contacts = new List<MemberItem>();
         // 组织机构返回的成员集合
-        List<ContactDetail> companeMemberDetails = new List<ContactDetail>();
+        List<ContactDetail> companyMemberDetails = new List<ContactDetail>();
         // 群组人员上限
         int maxCount = 200;
         // 添加群组成员的事件
@@ -107,7 +107,7 @@ namespace MeetingBar.Views.Windows
                                 // and the stored group count rises by one for it.
                                 this.expGroup.Uid = (count + 1).ToString();
                                 // 组织联系人
-                                companeMemberDetails = CompanyInfoViewModel.Instance.CustomMembers.ToList();
+                                companyMemberDetails = CompanyInfoViewModel.Instance.CustomMembers.ToList();
                             }
                         },null);
                     }
@@ -279,9 +279,9 @@ namespace MeetingBar.Views.Windows
                         // fallback. A person is added only when one of the two lists has the ID.
                         ContactDetail cd = cvm.MemberDetails.FirstOrDefault(m => m.ID.Equals(mi.Uid));
                         // 从树获取的信息
-                        if (this.companeMemberDetails != null && cd == null)
+                        if (this.companyMemberDetails != null && cd == null)
                         {
-                            cd = this.companeMemberDetails.FirstOrDefault(m => m.ID.Equals(mi.Uid));
+                            cd = this.companyMemberDetails.FirstOrDefault(m => m.ID.Equals(mi.Uid));
                         }
                         if (cd != null)
                         {
