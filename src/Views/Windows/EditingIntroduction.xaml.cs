@@ -84,12 +84,12 @@ namespace MeetingBar.Views.Windows
             fontStyle = FontStyles.Normal;
             rtbIntroduction.Selection.ApplyPropertyValue(TextElement.FontStyleProperty, fontStyle);
         }
-        private void CbUnder_line_Checked(object sender, RoutedEventArgs e)
+        private void CbUnderline_Checked(object sender, RoutedEventArgs e)
         {
             underLine = TextDecorations.Underline;
             rtbIntroduction.Selection.ApplyPropertyValue(Inline.TextDecorationsProperty, underLine);
         }
-        private void CbUnder_line_Unchecked(object sender, RoutedEventArgs e)
+        private void CbUnderline_Unchecked(object sender, RoutedEventArgs e)
         {
             underLine = null;
             rtbIntroduction.Selection.ApplyPropertyValue(Inline.TextDecorationsProperty, underLine);
