@@ -64,8 +64,8 @@ namespace MeetingBar.Views.Windows
                     var members = civm.CompanyGroupInfos.Select(c => c.memberId).ToList();
                     // The member whose isSuper is "1" is passed on as the super member for the
                     // detail load.
-                    var isSuper = civm.CompanyGroupInfos.FirstOrDefault(c => c.isSuper.Equals("1")).memberId;
-                    civm.GetMemberDetailsAsync(members, isSuper, (okay) =>
+                    var superMemberId = civm.CompanyGroupInfos.FirstOrDefault(c => c.isSuper.Equals("1")).memberId;
+                    civm.GetMemberDetailsAsync(members, superMemberId, (okay) =>
                     {
                         // The add and delete tiles go in only after the details have loaded, so
                         // they land in front of the loaded members.
@@ -182,7 +182,7 @@ namespace MeetingBar.Views.Windows
 
         /// <summary>
         /// Re-raises the wheel as a bubbling MouseWheel from the ListView itself, so the outer
-        /// svCreateMeeting ScrollViewer can scroll the page.
+        /// svMembers ScrollViewer can scroll the page.
         /// </summary>
         private void ListView_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
