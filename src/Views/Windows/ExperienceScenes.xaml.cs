@@ -76,10 +76,10 @@ namespace MeetingBar.Views.Windows
 
         private void ListView_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            var scrollviewer = sender as ListView;
+            var listView = sender as ListView;
             // Re-raises the wheel as a bubbling MouseWheel from the list with the same delta, so
             // enclosing elements receive it. The preview itself is not marked handled.
-            scrollviewer.RaiseEvent(new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta) { RoutedEvent = MouseWheelEvent, Source = sender });
+            listView.RaiseEvent(new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta) { RoutedEvent = MouseWheelEvent, Source = sender });
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

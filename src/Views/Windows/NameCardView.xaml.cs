@@ -34,7 +34,7 @@ namespace MeetingBar.Views.Windows
             {
                 // The callback writes position, company and avatar onto the same ContactDetail
                 // passed to the constructor, so the caller's object is updated too.
-                ContactsViewModel.Instance.GetContactDetailByIDAsync(this.contact.ID, new Action<ContactDetail>((cd) =>
+                ContactsViewModel.Instance.GetContactDetailByIDAsync(this.contact.ID, (cd) =>
                 {
                     contact.Position = cd.Position;
                     contact.CompanyGroupID = cd.CompanyGroupID;
@@ -47,7 +47,7 @@ namespace MeetingBar.Views.Windows
                         imgAvatar.Source = FileCache.ImageCache(contact.HeadImg, FileCache.ImageType.Avatars);
                         this.borderAlias.Visibility = Visibility.Collapsed;
                     }
-                }));
+                });
 
                 // These fields are filled from contact right after the request is issued, and
                 // title, company and avatar again when the fetched details arrive.
