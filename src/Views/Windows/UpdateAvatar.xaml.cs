@@ -26,17 +26,17 @@ namespace MeetingBar.Views.Windows
         /// <summary>
         /// 当前触控点
         /// </summary>
-        private Point pt;
+        private Point currentPoint;
         
         /// <summary>
         /// 记录按下点
         /// </summary>
-        private Point pt1;
+        private Point pressPoint;
         
         /// <summary>
         /// 记录按下前图片位置
         /// </summary>
-        private Point pt2;
+        private Point pressOffset;
         
         /// <summary>
         /// 是否移动中
@@ -190,9 +190,9 @@ namespace MeetingBar.Views.Windows
             isMoving = true;
             // Positions are taken relative to gridContainer, which does not move, so the drag
             // delta is unaffected by the image shifting under the mouse.
-            pt1 = e.GetPosition(gridContainer);
-            pt2.X = imgTrans.X;
-            pt2.Y = imgTrans.Y;
+            pressPoint = e.GetPosition(gridContainer);
+            pressOffset.X = imgTrans.X;
+            pressOffset.Y = imgTrans.Y;
         }
 
         /// <summary>
@@ -204,14 +204,14 @@ namespace MeetingBar.Views.Windows
         {
             if (isMoving)
             {
-                pt = e.GetPosition(gridContainer);
+                currentPoint = e.GetPosition(gridContainer);
 
                 if (isMovingX)
                 {
                     // New offset equals the offset at press time plus the mouse delta. It is
                     // clamped between container width minus image width and 0 so no empty band
                     // shows. With 640 wide, the range is -160 to 0.
-                    imgTrans.X = pt2.X - (pt1.X - pt.X);
+                    imgTrans.X = pressOffset.X - (pressPoint.X - currentPoint.X);
                     if (imgTrans.X > 0)
                     {
                         imgTrans.X = 0;
@@ -224,7 +224,7 @@ namespace MeetingBar.Views.Windows
 
                 if (isMovingY)
                 {
-                    imgTrans.Y = pt2.Y - (pt1.Y - pt.Y);
+                    imgTrans.Y = pressOffset.Y - (pressPoint.Y - currentPoint.Y);
                     if (imgTrans.Y > 0)
                     {
                         imgTrans.Y = 0;
