@@ -30,7 +30,7 @@ namespace MeetingBar.Views.Windows
         /// <summary>
         /// Side length of one grid cell in pixels.
         /// </summary>
-        private double offset = 50;
+        private double cellSize = 50;
         private int count = 0;
 
         public SceneSeatLayout()
@@ -137,12 +137,12 @@ namespace MeetingBar.Views.Windows
                             {
                                 FontWeight = FontWeights.Bold,
                                 TextAlignment = TextAlignment.Right,
-                                Width = this.offset,
+                                Width = this.cellSize,
                                 Text = seats[x][y].ToLower().Substring(1) + seatGroup
                             };
                             // Row x maps to Top and column y to Left, 50 px per cell.
-                            Canvas.SetTop(tb, x * this.offset);
-                            Canvas.SetLeft(tb, y * this.offset);
+                            Canvas.SetTop(tb, x * this.cellSize);
+                            Canvas.SetLeft(tb, y * this.cellSize);
 
                             canvasSeat.Children.Add(tb);
                             continue;
@@ -151,7 +151,7 @@ namespace MeetingBar.Views.Windows
                         string seatNum = seats[x][y].ToLower();
 
                         //其他，则为座位
-                        Seat seat = new Seat() { Tag = seatNum, Top = x * this.offset, Left = y * this.offset };
+                        Seat seat = new Seat() { Tag = seatNum, Top = x * this.cellSize, Left = y * this.cellSize };
                         // Every code that is not null, "k" or "g"-prefixed must parse as an
                         // integer, or int.Parse throws. Seats numbered above Scale are marked
                         // special.
@@ -270,10 +270,10 @@ namespace MeetingBar.Views.Windows
                 }
 
                 // Example: 10 rows with 65 seats gives 50 * 10 + 4 * 50 = 700.
-                double newheight = offset * seats.Count + (rowCount * offset);
+                double newheight = cellSize * seats.Count + (rowCount * cellSize);
                 // The width comes from the first row only, so every row is expected to be as long
                 // as row 0.
-                double newwidth = offset * seats[0].Count + (colCount * offset);
+                double newwidth = cellSize * seats[0].Count + (colCount * cellSize);
 
                 canvasSeat.Height = newheight;
                 canvasSeat.Width = newwidth;
