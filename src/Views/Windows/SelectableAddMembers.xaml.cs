@@ -542,11 +542,11 @@ namespace MeetingBar.Views.Windows
         /// </summary>
         private void SearchBox_TextChanged(object sender, TextChangedArgs e)
         {
-            CollectionViewSource groupDetailstData = (CollectionViewSource)FindResource("ContactDetailsData");
-            if (groupDetailstData != null)
+            CollectionViewSource contactDetailsData = (CollectionViewSource)FindResource("ContactDetailsData");
+            if (contactDetailsData != null)
             {
                 // Refresh runs CollectionViewSource_Filter again for every contact.
-                groupDetailstData.View.Refresh();
+                contactDetailsData.View.Refresh();
             }
             lvContacts.UpdateLayout();
         }
