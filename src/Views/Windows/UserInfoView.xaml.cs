@@ -393,7 +393,7 @@ namespace MeetingBar.Views.Windows
                     MeetingScenes.TdWindowType.SetTdImage,
                     keys.meetingKey, null, null, keys.memberKey
                     );
-            }, ViewModels.MeetingSceneViewModels.SceneKeysViewModel.KeyType.user); ;
+            }, ViewModels.MeetingSceneViewModels.SceneKeysViewModel.KeyType.user);
         }
     }
 }
