@@ -35,7 +35,7 @@ namespace MeetingBar.Views.Windows
         private List<ContactDetail> selectedDetails = new List<ContactDetail>();
 
         // 已有的企业成员ID
-        private List<ContactDetail> companeMemberDetails = new List<ContactDetail>();
+        private List<ContactDetail> companyMemberDetails = new List<ContactDetail>();
         /// <summary>
         /// IDs already in the meeting plus those picked in this window. Both plan limits count this
         /// list, so existing participants use up the quota.
@@ -158,7 +158,7 @@ namespace MeetingBar.Views.Windows
                                     this.expGroup.Uid = (count + 1).ToString();
 
                                     //已添加的人替换成这个数据
-                                    this.companeMemberDetails = CompanyInfoViewModel.Instance.CustomMembers.ToList();
+                                    this.companyMemberDetails = CompanyInfoViewModel.Instance.CustomMembers.ToList();
                                 }
                             });
                         }
@@ -374,11 +374,11 @@ namespace MeetingBar.Views.Windows
                     ContactDetail cd = this.cvm.MemberDetails.FirstOrDefault(cd1 => cd1.ID.Equals(mi.Uid));
 
                     // 被添加成员的显示问题
-                    if (this.companeMemberDetails != null)
+                    if (this.companyMemberDetails != null)
                     {
                         // Falls back to the company members loaded with the company group, for
                         // people not found in MemberDetails.
-                        if (cd == null) cd = this.companeMemberDetails.FirstOrDefault(cd1 => cd1.ID.Equals(mi.Uid));
+                        if (cd == null) cd = this.companyMemberDetails.FirstOrDefault(cd1 => cd1.ID.Equals(mi.Uid));
                     }
                     // A person with no detail found is not added, yet the item below still
                     // switches to CanUnselect.
