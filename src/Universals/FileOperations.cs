@@ -38,7 +38,7 @@ namespace MeetingBar.Universals
         public static string GetFileType(string file)
         {
             var extension = System.IO.Path.GetExtension(file);
-            var filetyle = "other";
+            var fileType = "other";
             // The lower-cased extension is matched; an unlisted or missing extension gives
             // "other". A null path makes the extension null, so ToLower throws.
             switch (extension.ToLower())
@@ -48,33 +48,33 @@ namespace MeetingBar.Universals
                 case ".mpg":
                 case ".mov":
                 case ".mp4":
-                    filetyle = "video";
+                    fileType = "video";
                     break;
                 case ".jpg":
                 case ".png":
                 case ".bmp":
-                    filetyle = "image";
+                    fileType = "image";
                     break;
                 case ".pps":
                 case ".ppt":
                 case ".pptx":
-                    filetyle = "ppt";
+                    fileType = "ppt";
                     break;
                 case ".doc":
                 case ".docx":
-                    filetyle = "word";
+                    fileType = "word";
                     break;
                 case ".xlsx":
                 case ".xls":
-                    filetyle = "excel";
+                    fileType = "excel";
                     break;
                 case ".pdf":
-                    filetyle = "pdf";
+                    fileType = "pdf";
                     break;
                 default:
                     break;
             }
-            return filetyle;
+            return fileType;
         }
     }
 }
